@@ -1,0 +1,6 @@
+namespace DrawingLib
+{
+    class InformationLine
+    {
+    }
+}

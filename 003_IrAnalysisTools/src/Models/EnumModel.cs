@@ -1,0 +1,6 @@
+namespace IrAnalysisTools.Models
+{
+    class EnumModel
+    {
+    }
+}

@@ -1,0 +1,274 @@
+namespace IrAnalysisTools.Views
+{
+    using IrAnalysisTools.ViewModel;
+    using System;
+    using System.IO;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using messenger;
+    using System.Windows.Media;
+    using IrAnalysisTools.ViewModels;
+    using IrAnalysisTools.Equipments.Models;
+    using IrAnalysisTools.Models;
+    using IrAnalysisTools.Helpers;
+
+    public partial class PreviewView2 : UserControl
+    {
+        private AnalysisWindow cacheWindow;
+        private ListItemViewModel tempLVM;
+        private int mouseClickCount;
+        private DateTime Up1MS;
+        private DateTime Up2MS;
+        private Point Up1Ptn;
+        private Point Up2Ptn;
+        private ListItemViewModel ClickedFile { get; set; }
+
+        private Boolean CanLoad = true;
+        public PreviewView2()
+        {
+            InitializeComponent();
+            Loaded += PreviewView2_Loaded;
+            Unloaded += PreviewView2_Unloaded;
+        }
+
+        private void PreviewView2_Unloaded(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Unregister<String>(this, MessengerTokens.OnAnalysisWindowReload, ReloadWindow);
+            Messenger.Default.Unregister<ListItemViewModel>(this, MessengerTokens.OnFileSelected, OnFileSelect);
+            Messenger.Default.Unregister<ListItemViewModel>(this, MessengerTokens.OnFileClicked, OnFileClick);
+        }
+
+        private void PreviewView2_Loaded(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Register<String>(this, MessengerTokens.OnAnalysisWindowReload, ReloadWindow);
+            Messenger.Default.Register<ListItemViewModel>(this, MessengerTokens.OnFileSelected, OnFileSelect);
+            Messenger.Default.Register<ListItemViewModel>(this, MessengerTokens.OnFileClicked, OnFileClick);
+        }
+        private void ReloadWindow(string path)
+        {
+            if (cacheWindow != null)
+            {
+                cacheWindow.Close();
+            }
+            var nAW = new AnalysisWindow();
+            cacheWindow = nAW;
+            nAW.SetContextFromFile(path, PreviewView_OnSaved);
+            nAW.Show();
+            Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
+        }
+
+        private void PreviewView_OnSaved(ImageSource igs)
+        {
+            ClickedFile.ThumbNail = igs;
+            Messenger.Default.Send<ListItemViewModel>(ClickedFile, MessengerTokens.OnFileSelected);
+        }
+
+        private void OnFileSelect(ListItemViewModel obj)
+        {
+            if (tempLVM == null || tempLVM != obj)
+            {
+                tempLVM = obj;
+                SetSelect(obj.ItemPath, obj.ThumbNail);
+            }
+        }
+
+        private void OnFileClick(ListItemViewModel obj)
+        {
+            ClickedFile = obj;
+            SetClick(obj.ItemPath);
+        }
+        private void SetSelect(String path, ImageSource nail)
+        {
+            if (!File.Exists(path))
+            {
+                SetRgtLblContent("FileNotExist", path);
+                tipGrid.Visibility = Visibility.Visible;
+                CanLoad = false;
+                return;
+            }
+            if (path.EndsWith(".lrp"))
+            {
+                CanLoad = true;
+                tipGrid.Visibility = Visibility.Collapsed;
+                preInfo.Visibility = Visibility.Collapsed;
+                preInfo1.Visibility = Visibility.Collapsed;
+                preInfo1.DataContext = null;
+                preInfo2.Visibility = Visibility.Visible;
+                preInfo2.DataContext = null;
+                FilePreviewViewModel fpvm = new FilePreviewViewModel();
+                fpvm.ThumbnailSource = nail;
+                System.IO.FileInfo fInfo = new FileInfo(path);
+                double fileLength = fInfo.Length / 1024.0;
+                String fileResult = "KB";
+                if ((fileLength / 1024.0) >= 1)
+                {
+                    fileLength = (fileLength / 1024.0);
+                    fileResult = "MB";
+                }
+                fpvm.FileSize = fileLength.ToString("0.00") + " " + fileResult;
+                fpvm.CreationTime = fInfo.CreationTime;
+                fpvm.LastWriteTime = fInfo.LastWriteTime;
+                fpvm.FileName = fInfo.Name;
+                preInfo2.DataContext = fpvm;
+            }
+            else
+            {
+
+                preInfo.Visibility = Visibility.Visible;
+                preInfo1.Visibility = Visibility.Collapsed;
+                preInfo2.Visibility = Visibility.Collapsed;
+                var outLast = preInfo.DataContext as AnalysisViewModel;
+                if (outLast != null)
+                {
+                    if (outLast._lffHandle != IntPtr.Zero)
+                    {
+                        int ret = IrAnalysisSDKHelper.IR_SDK_Detory(ref outLast._lffHandle);
+                        if (ret == 0)
+                        {
+                            outLast._lffHandle = IntPtr.Zero;
+                        }
+                    }
+                }
+                var new1 = new AnalysisViewModel();
+                if (!File.Exists(path))
+                {
+                    SetRgtLblContent("FileNotExist", "");
+                    tipGrid.Visibility = Visibility.Visible;
+                    CanLoad = false;
+                    return;
+                }
+                CanLoad = new1.PreloadLcr(path);
+                if (CanLoad)
+                {
+                    new1.GetRawIntPtr();
+                    new1.MagnificalInfraredSource = new1.GetRawImage(1.0f);
+                    new1.OriginalVisibleSource = new1.GetVisibleImage();
+
+                    preInfo.DataContext = new1;
+                    tipGrid.Visibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    SetRgtLblContent("ImageFormatError", "");
+
+                    tipGrid.Visibility = Visibility.Collapsed;
+                    preInfo.Visibility = Visibility.Collapsed;
+                    preInfo1.Visibility = Visibility.Visible;
+                    preInfo1.DataContext = null;
+                    preInfo2.Visibility = Visibility.Collapsed;
+                    preInfo2.DataContext = null;
+
+                    FilePreviewViewModel fpvm1 = new FilePreviewViewModel();
+                    fpvm1.ThumbnailSource = nail;
+                    System.IO.FileInfo fInfo = new FileInfo(path);
+                    double fileLength = fInfo.Length / 1024.0;
+                    String fileResult = "KB";
+                    if ((fileLength / 1024.0) >= 1)
+                    {
+                        fileLength = (fileLength / 1024.0);
+                        fileResult = "MB";
+                    }
+                    fpvm1.FileSize = fileLength.ToString("0.00") + " " + fileResult;
+                    fpvm1.CreationTime = fInfo.CreationTime;
+                    fpvm1.LastWriteTime = fInfo.LastWriteTime;
+                    fpvm1.FileName = fInfo.Name;
+                    preInfo1.DataContext = fpvm1;
+                }
+            }
+        }
+
+        private void SetClick(String path)
+        {
+            mouseClickCount++;
+            if (mouseClickCount == 1)
+            {
+                Up1MS = DateTime.Now;
+                Up1Ptn = Mouse.GetPosition(this);
+            }
+            else
+            {
+                Up2MS = DateTime.Now;
+                Up2Ptn = Mouse.GetPosition(this);
+                int doubleClickTime = SystemHelper.GetDoubleClickTime();
+                if ((Up2MS - Up1MS).TotalMilliseconds <= doubleClickTime &&
+                    Math.Abs(Up2Ptn.X - Up1Ptn.X) <= 4 &&
+                    Math.Abs(Up2Ptn.Y - Up1Ptn.Y) <= 4)
+                {
+                    mouseClickCount = 0;
+
+                    if (preInfo.DataContext != null && CanLoad == true)
+                    {
+                        String path1 = path;
+                        if (path1.EndsWith(".lrp"))
+                        {
+                            ReportViewModel rvm = new ReportViewModel();
+                            rvm.ReportFilePath = path1;
+                            ReportWindow rw = new ReportWindow();
+                            rw.Show(rvm, "");
+                        }
+                        else
+                        {
+                            try
+                            {
+                                var nAW = new AnalysisWindow();
+                                cacheWindow = nAW;
+                                nAW.SetContextFromFile(path1, PreviewView_OnSaved);
+                                nAW.Show();
+                                Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
+                                XmlHelper.AppConfig().AttachPath(1, -1, path);
+                            }
+                            catch { }
+                        }
+                    }
+                    else
+                    {
+                        try
+                        {
+                            var nAW = new AnalysisWindow();
+                            cacheWindow = nAW;
+                            nAW.SetContextFromFile(path, null);
+                            nAW.Show();
+                            Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+                else
+                {
+                    mouseClickCount = 1;
+                    Up1MS = Up2MS;
+                    Up1Ptn = Up2Ptn;
+                }
+            }
+        }
+
+        #region UI界面告示方法
+        /// <summary>
+        /// 设置过滤显示信息文本
+        /// </summary>
+        /// <param name="key">资源字典的键</param>
+        public void SetRgtLblContent(string key, string msg = "")
+        {
+            if (string.IsNullOrWhiteSpace(key))
+            {
+                if (rgtLbl.Tag == null)
+                {
+                    return;
+                }
+                key = rgtLbl.Tag.ToString();
+            }
+            else
+            {
+                rgtLbl.Tag = key;
+            }
+
+            rgtLbl.Text = Application.Current.FindResource(key) + msg;
+
+        }
+
+        #endregion
+    }
+}
