@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Interactivity;
 using IrAnalysisTools.ViewModel;
 using mvvm;
 using System.Windows.Threading;

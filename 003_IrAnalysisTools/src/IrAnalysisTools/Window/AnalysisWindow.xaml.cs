@@ -36,7 +36,7 @@ namespace IrAnalysisTools
             this.Loaded += AnalysisWindow_Loaded;
             this.Closed += AnalysisWindow_Closed;
 
-            Messenger.Default.Register(this, MessengerTokens.OnAnalysisWindowCollapased, OnCollapased);
+            Messenger.Default.Register<object>(this, MessengerTokens.OnAnalysisWindowCollapased, OnCollapased);
         }
 
         private void OnCollapased(object obj)
