@@ -186,6 +186,12 @@ namespace IrAnalysisTools
             AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
             if (viewModel != null)
             {
+                // 画完或移动完的图形 -> 区域 (按下在画布上才算)
+                if (mov)
+                {
+                    viewModel.CanvasMouseLeftButtonUpCommand.Execute(drawingCanvas);
+                }
+                mov = false;
                 // 点击的坐标，与区域比较，判断在哪个区域内
                 foreach (GraphicsBase graphics in drawingCanvas.graphicsList)
                 {
@@ -272,6 +278,8 @@ namespace IrAnalysisTools
 
                 if (scaleX != 0)
                 {
+                    // 图像显示后绘制文件中的区域
+                    (this.DataContext as AnalysisViewModel)?.UpdateImageCommand.Execute(drawingCanvas);
                 }
             }
             catch { }
@@ -417,6 +425,7 @@ namespace IrAnalysisTools
             buttonToolLine.Visibility = System.Windows.Visibility.Collapsed;
             buttonToolEllipse.Visibility = System.Windows.Visibility.Collapsed;
             buttonToolRectangle.Visibility = System.Windows.Visibility.Collapsed;
+            buttonToolPolyLine.Visibility = System.Windows.Visibility.Collapsed;
 
             buttonToolDelete.Visibility = System.Windows.Visibility.Collapsed;
             buttonToolAllDelete.Visibility = System.Windows.Visibility.Collapsed;
@@ -459,7 +468,6 @@ namespace IrAnalysisTools
                 timer = new DispatcherTimer();
                 timer.Interval = TimeSpan.FromMilliseconds(20);
                 timer.Tick += new EventHandler(Timer_Tick);
-                return;
             }
 
             timer.Start();
@@ -856,6 +864,12 @@ namespace IrAnalysisTools
                 viewModel.SetColorPaleteIndex(viewModel.PaletteIndex);
                 belRaw.IsChecked = false;
             }
+            VisualStateManager.GoToElementState(mainGrid, "PaletteListBoxCollapsed", false);
+        }
+
+        private void buttonToolPalette_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            VisualStateManager.GoToElementState(mainGrid, "PaletteListBoxVisible", false);
         }
         #endregion
 
@@ -1069,6 +1083,25 @@ namespace IrAnalysisTools
             zoomPercent.Text = "100%";
         }
         #endregion
+        // 画中画: 先按 Tag 改数值, 按钮的 Command (FusionVMChanged) 随后通知
+        private void fusion_Click(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement button = (FrameworkElement)sender;
+            ((IrAnalysisTools.ViewModels.FusionViewModel)button.DataContext).ValueChange.Execute(button.Tag);
+        }
+
+        // 查看导出的温度 TIFF
+        private void viewTiff_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog { Filter = "tiff file (*.tiff)|*.tiff;*.tif" };
+            if (dialog.ShowDialog() == true)
+            {
+                tifViewer.TiffPath = dialog.FileName;
+                tifViewer.ReLoadData();
+                tifViewer.Visibility = Visibility.Visible;
+            }
+        }
+
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
             AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;

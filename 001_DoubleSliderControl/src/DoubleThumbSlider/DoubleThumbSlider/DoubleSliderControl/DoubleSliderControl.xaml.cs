@@ -446,8 +446,10 @@ namespace DoubleThumbSlider
         #region MyRegion 选择变化时重新计算界限
         private void UC_Arrange_SizeChanged(object sender, SizeChangedEventArgs e)
         {
+            // 轨道宽度随控件宽度 (两端各留一个半径)
+            SliderWidth = Math.Max(0, e.NewSize.Width - this.bgCanvas.Height);
             bgLeft = Canvas.GetLeft(this.bgRect);
-            bgRight = Canvas.GetRight(this.bgRect);
+            bgRight = bgLeft + bgRect.Width;
             this.bgWidth = bgRect.Width;
 
             double bgWidth = e.NewSize.Width - this.bgCanvas.Height;

@@ -798,10 +798,10 @@ namespace IrAnalysisTools
                         {
                             y = lg.Start.Y < lg.End.Y ? lg.Start.Y + 2 : lg.End.Y + 2;
                         }
-                        areaInfo.XList.Add(x1);
-                        areaInfo.YList.Add(y1);
-                        areaInfo.XList.Add(x2);
-                        areaInfo.YList.Add(y2);
+                        areaInfo.XList.Add(lg.Start.X);
+                        areaInfo.YList.Add(lg.Start.Y);
+                        areaInfo.XList.Add(lg.End.X);
+                        areaInfo.YList.Add(lg.End.Y);
                         break;
                     case GraphicsBase.GraphicsTypes.Rectangle:
                         GraphicsRectangle gr = graphics as GraphicsRectangle;
@@ -1153,10 +1153,10 @@ namespace IrAnalysisTools
                                 {
                                     y = lg.Start.Y < lg.End.Y ? lg.Start.Y + 2 : lg.End.Y + 2;
                                 }
-                                area.XList.Add(x1);
-                                area.XList.Add(x2);
-                                area.YList.Add(y1);
-                                area.YList.Add(y2);
+                                area.XList.Add(lg.Start.X);
+                                area.XList.Add(lg.End.X);
+                                area.YList.Add(lg.Start.Y);
+                                area.YList.Add(lg.End.Y);
                                 break;
                             case GraphicsBase.GraphicsTypes.Rectangle:
                                 GraphicsRectangle gr = graphics as GraphicsRectangle;
@@ -2177,7 +2177,8 @@ namespace IrAnalysisTools
                             y1 = p1.Y;
                             y2 = p2.Y;
                         }
-                        gy = new LineGeometry(new Point(x1, y1), new Point(x2, y2));
+                        // 线宽 1 的填充区域 (LineGeometry 无填充, FillContains 恒为 false)
+                        gy = new LineGeometry(p1, p2).GetWidenedPathGeometry(new Pen(Brushes.Black, 1));
                         break;
                     case SDK_SHAPE_TYPE.SDK_SHAPEID_BOX:
                         Double Bx1 = areaInfo.XList[0];
@@ -2484,8 +2485,8 @@ namespace IrAnalysisTools
                         indexMin = i;
                     }
                 }
-                WideMaxTemp = max;
-                WideMinTemp = min;
+                WideMaxTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, max);
+                WideMinTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, min);
                 PercentageToTemperature(TemperatureExchangeType.All);
                 if (indexMax > -1 && indexMax < length)
                 {
@@ -2814,8 +2815,8 @@ namespace IrAnalysisTools
                 if (extTmpInfo.enType == SDK_DATA_TYPE.SDK_DATAID_AGC)
                 {
                     SDK_AGC theAGC = (SDK_AGC)Marshal.PtrToStructure(extTmpInfo.pvData, new SDK_AGC().GetType());
-                    WideLowerTemp = theAGC.mintemp;
-                    WideUpperTemp = theAGC.maxtemp;
+                    WideLowerTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, theAGC.mintemp);
+                    WideUpperTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, theAGC.maxtemp);
                     WideTempAuto = (theAGC.isAuto == 1) ? true : false;
                     TemperatureToPercentage(TemperatureExchangeType.All);
                 }
@@ -2886,7 +2887,7 @@ namespace IrAnalysisTools
             {
                 return;
             }
-            SetAGCInfo(auto, min, max, false);
+            SetAGCInfo(auto, max, min, false);
         }
 
         /// <summary>
@@ -4003,12 +4004,12 @@ namespace IrAnalysisTools
                             , AlertVMList[0].AlertColor, Colors.Transparent);
                         break;
                     case '>':
-                        MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MaxValue)
+                        MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MaxValue)
                             , AlertVMList[0].AlertColor,Colors.Transparent);
                         break;
                     case '<':
-                        MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MinValue), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
-                            , AlertVMList[0].AlertColor,Colors.Transparent);
+                        MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MinValue), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1)
+                            , AlertVMList[0].AlertColor2,Colors.Transparent);
                         break;
                     case '∉':
                         MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
@@ -4018,6 +4019,10 @@ namespace IrAnalysisTools
                 ImageSource = MagnificalInfraredSource;
                 this.OnPropertyChanged("ImageSource");
                 this.OnPropertyChanged("MagnificalInfraredSource");
+            }
+            else
+            {
+                ImageSourceUpdated();
             }
         }
 
@@ -4582,8 +4587,10 @@ namespace IrAnalysisTools
                     MaxPercentage = (WideUpperTemp - WideMinTemp) / (WideMaxTemp - WideMinTemp) * 100;
                     break;
                 case TemperatureExchangeType.All:
+                    // 先算上限: 设下限时滑块可能推动上限并改写 WideUpperTemp
+                    double max = (WideUpperTemp - WideMinTemp) / (WideMaxTemp - WideMinTemp) * 100;
                     MinPercentage = (WideLowerTemp - WideMinTemp) / (WideMaxTemp - WideMinTemp) * 100;
-                    MaxPercentage = (WideUpperTemp - WideMinTemp) / (WideMaxTemp - WideMinTemp) * 100;
+                    MaxPercentage = max;
                     break;
                 default:
                     break;
