@@ -9,7 +9,6 @@ using System.Windows;
 
 using IrAnalysisTools.Models;
 using IrAnalysisTools.ViewModel;
-using IrAnalysisTools.ViewModel.LRCViewModel;
 
 namespace IrAnalysisTools
 {
@@ -41,7 +40,7 @@ namespace IrAnalysisTools
             this.StartRun();
         }
         object _addingLock = new object();
-        public void AddTask(string folderPath,Action action)
+        public void AddTask(string folderPath,Action action = null)
         {
             _addNewTask = true;
             lock (_addingLock)

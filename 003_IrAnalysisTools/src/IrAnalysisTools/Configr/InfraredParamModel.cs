@@ -1,5 +1,4 @@
 using IrAnalysisTools.ViewModel;
-using IrAnalysisTools.ViewModel.LRCViewModel;
 using System.Windows;
 
 namespace IrAnalysisTools

@@ -15,6 +15,7 @@ namespace IrAnalysisTools.Models
     {
         Infrared = 0,
         Visible = 1,
+        PseudocolorInfrared = 2,
     }
     /// <summary>
     /// 树形目录类型

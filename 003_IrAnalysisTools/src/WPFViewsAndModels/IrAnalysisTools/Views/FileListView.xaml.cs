@@ -2,7 +2,6 @@ namespace IrAnalysisTools.Views
 {
     using IrAnalysisTools.Models;
     using IrAnalysisTools.ViewModel;
-    using IrAnalysisTools.Views.Windows;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -9,7 +9,6 @@ namespace IrAnalysisTools.Views
     using messenger;
     using System.Windows.Media;
     using IrAnalysisTools.ViewModels;
-    using IrAnalysisTools.Equipments.Models;
     using IrAnalysisTools.Models;
     using IrAnalysisTools.Helpers;
 

@@ -1,0 +1,8 @@
+using System.Windows.Controls.Primitives;
+
+namespace IrAnalysisTools
+{
+    public class PopupEx : Popup
+    {
+    }
+}
