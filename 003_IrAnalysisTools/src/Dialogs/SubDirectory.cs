@@ -48,7 +48,6 @@ namespace IrAnalysisTools
             Text = Find("FolderName");
             btnOK.Text = Find("OK");
             btnCancel.Text = Find("Cancel");
-            txtName.Select();
             return ShowDialog();
         }
 
