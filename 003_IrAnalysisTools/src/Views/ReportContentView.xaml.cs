@@ -1007,7 +1007,12 @@ namespace IrAnalysisTools.Views
                     RenderTargetBitmap bmp = new RenderTargetBitmap((int)page.ActualWidth, (int)page.ActualHeight, 96, 96, PixelFormats.Default);
                     bmp.Render(page);
 
-                    g.DrawImage(XImage.FromBitmapSource(bmp), new XRect(0, 0, p.Width, p.Height), new XRect(), XGraphicsUnit.Presentation);
+                    var png = new PngBitmapEncoder();
+                    png.Frames.Add(BitmapFrame.Create(bmp));
+                    var ms = new MemoryStream();
+                    png.Save(ms);
+                    ms.Position = 0;
+                    g.DrawImage(XImage.FromStream(ms), new XRect(0, 0, p.Width, p.Height), new XRect(), XGraphicsUnit.Presentation);
 
                     page.StartWaterMark(iconChk.IsChecked == true);
                 }
