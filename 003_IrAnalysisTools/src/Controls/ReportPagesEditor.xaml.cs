@@ -78,6 +78,7 @@ namespace IrAnalysisTools
                 (sender as InformationContent).BorderThickness = new Thickness(0);
                 (sender as InformationContent).Content = new ParamView() {Margin=new Thickness(1) };
             }
+            this.OnPdfContentChanged(this, null);
 
             if (CurrentPage == null)
                 return;

@@ -6,5 +6,10 @@ namespace IrAnalysisTools.Models
     public class ReportItemViewModel
     {
         public string FilePath { get; set; }
+
+        public string FileName
+        {
+            get { return System.IO.Path.GetFileName(FilePath); }
+        }
     }
 }

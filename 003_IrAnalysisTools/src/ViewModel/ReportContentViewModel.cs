@@ -45,6 +45,9 @@ namespace IrAnalysisTools.ViewModels
                     selectIndex = value;
                     OnPropertyChanged("SelectedIndex");
                 }
+                // 选中的页就是编辑器的当前页
+                if (value >= 0 && value < PdfCollection.Count)
+                    CurrentPage = PdfCollection[value].Page;
             }
         }
 

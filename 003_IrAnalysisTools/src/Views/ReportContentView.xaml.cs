@@ -50,6 +50,9 @@ namespace IrAnalysisTools.Views
 
         public string ReportFilePath { get; set; }
 
+        /// <summary>最近一次保存的写文件任务（关闭程序前等它写完）</summary>
+        public Task SaveTask { get; private set; }
+
         public ReportContentView()
         {
             InitializeComponent();
@@ -162,6 +165,7 @@ namespace IrAnalysisTools.Views
             if(arrowCombo.Tag is InformationArrow)
             {
                 (arrowCombo.Tag as InformationArrow).Stroke = (arrowCombo.SelectedItem as Border).Background;
+                Saved = false;
             }
             bo = true;
         }
@@ -234,15 +238,16 @@ namespace IrAnalysisTools.Views
                             }
                             reportVM.SelectedIndex = 0;
                             SetSetting();
+                            Saved = true;
                             action?.Invoke();
                         }));
                     }
-                    Saved = true;
                 }
                 else
                 {
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        ReportFilePath = reportFilePath;
                         var page = new ReportPage();
                         page.drawingCanvas.OnSelectionChanged += DrawingCanvas_OnSelectionChanged;
                         page.drawingCanvas.OnDeleteRect += DrawingCanvas_OnDeleteRect;
@@ -590,6 +595,7 @@ namespace IrAnalysisTools.Views
             }
 
             analysis.ClearLcr();
+            Saved = false;
         }
 
         public void AddAnalysis(AnalysisViewModel analysis)
@@ -686,6 +692,7 @@ namespace IrAnalysisTools.Views
                 }
             }
             analysis.ClearLcr();
+            Saved = false;
         }
 
         /// <summary>
@@ -998,6 +1005,7 @@ namespace IrAnalysisTools.Views
                     var item = reportVM.PdfCollection[i];
                     var page = item.Page;
                     page.StopWaterMark();
+                    page.EnsureLayout();
                     PdfPage p = document.AddPage();
                     p.Width = new XUnit(page.ActualWidth, XGraphicsUnit.Presentation);
                     p.Height = new XUnit(page.ActualHeight, XGraphicsUnit.Presentation);
@@ -1018,7 +1026,7 @@ namespace IrAnalysisTools.Views
                 }
 
                 document.Save(dlg.FileName);
-                Process.Start(dlg.FileName);
+                Process.Start(new ProcessStartInfo(dlg.FileName) { UseShellExecute = true });
             }
         }
 
@@ -1034,6 +1042,7 @@ namespace IrAnalysisTools.Views
                     var item = reportVM.PdfCollection[i];
                     var page = item.Page;
                     page.StopWaterMark();
+                    page.EnsureLayout();
 
                     RenderTargetBitmap bmp = new RenderTargetBitmap((int)page.ActualWidth, (int)page.ActualHeight, 96, 96, PixelFormats.Default);
                     bmp.Render(page);
@@ -1270,6 +1279,7 @@ namespace IrAnalysisTools.Views
                 {
                     int width = 0;
                     int height = 0;
+                    item.Page.EnsureLayout();
                     _rp.ShortcutData = FromVisual(item.Page, ref width, ref height);
                     _rp.ShortcutWidth = width;
                     _rp.ShortcutHeight = height;
@@ -1281,7 +1291,7 @@ namespace IrAnalysisTools.Views
                 _rp.InfoTiles = item.Page.GetInfoTiles(_rp);
                 rPages.Add(_rp);
             }
-            Task.Factory.StartNew(() =>
+            SaveTask = Task.Factory.StartNew(() =>
             {
                 var json = JsonConvert.SerializeObject(rPages);
 
@@ -1403,6 +1413,7 @@ namespace IrAnalysisTools.Views
 
                 reportVM.IconBytes = bts;
                 reportVM.IconType = iconType;
+                Saved = false;
                 image.Source = new BitmapImage(new Uri(file));
                 SetTipVisible(-1, "applyIcon", false);
                 var rPages = new List<ReportPageModel>();
@@ -1465,6 +1476,14 @@ namespace IrAnalysisTools.Views
 
         private void default_Click(object sender, RoutedEventArgs e)
         {
+            // 默认：不用自定义图标
+            foreach(var item in reportVM.PdfCollection)
+            {
+                item.Page.SetIconByBytes(null, IconType.Ico);
+            }
+            reportVM.IconBytes = null;
+            image.Source = null;
+            Saved = false;
         }
 
         private void textHeader_KeyDown(object sender, KeyEventArgs e)
@@ -1476,6 +1495,7 @@ namespace IrAnalysisTools.Views
                     item.Page.SetTitle(textHeader.Text);
                 }
                 reportVM.Title = textHeader.Text;
+                Saved = false;
             }
         }
 
@@ -1486,6 +1506,7 @@ namespace IrAnalysisTools.Views
                 item.Page.SetTitle(textHeader.Text);
             }
             reportVM.Title = textHeader.Text;
+            Saved = false;
         }
 
         private void textFooter_KeyDown(object sender, KeyEventArgs e)
@@ -1497,6 +1518,7 @@ namespace IrAnalysisTools.Views
                     item.Page.SetFooter(textFooter.Text);
                 }
                 reportVM.Footer = textFooter.Text;
+                Saved = false;
             }
         }
 
@@ -1507,6 +1529,7 @@ namespace IrAnalysisTools.Views
                 item.Page.SetFooter(textFooter.Text);
             }
             reportVM.Footer = textFooter.Text;
+            Saved = false;
         }
 
         private void Border_MouseEnter(object sender, MouseEventArgs e)
@@ -1558,6 +1581,7 @@ namespace IrAnalysisTools.Views
                 item.Page.IconVisible = Visibility.Visible;
             }
             reportVM.IconVisible = true;
+            Saved = false;
         }
 
         private void iconChk_Unchecked(object sender, RoutedEventArgs e)
@@ -1567,6 +1591,7 @@ namespace IrAnalysisTools.Views
                 item.Page.IconVisible = Visibility.Collapsed;
             }
             reportVM.IconVisible = false;
+            Saved = false;
         }
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)

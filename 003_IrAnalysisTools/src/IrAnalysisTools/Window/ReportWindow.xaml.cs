@@ -37,6 +37,37 @@ namespace IrAnalysisTools.Views
 
         private void ReportWindow_Closing(object sender, CancelEventArgs e)
         {
+            // 关闭按钮和窗口自己的关闭都走这里：未保存先问，再回到主窗口或分析窗口
+            if (!ctrReport.ReportContentView.Saved)
+            {
+                var fmb = new FlatSaveMessageBox("", App.Current.FindResource("notSaved").ToString());
+                if (fmb.ShowDialog() != true)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+                if (fmb.ToSaveFirst)
+                {
+                    ctrReport.ReportContentView.Save_Click(null, null);
+                }
+            }
+            if (((App)System.Windows.Application.Current).WinType == 1)
+            {
+                // 保存在后台写文件，写完再退出
+                if (ctrReport.ReportContentView.SaveTask != null)
+                {
+                    System.Threading.Tasks.Task.WaitAny(ctrReport.ReportContentView.SaveTask);
+                }
+                Environment.Exit(0);
+            }
+            if (CloseToMain)
+            {
+                messenger.Messenger.Default.Send(true, MessengerTokens.OnMainWindowShow);
+            }
+            else
+            {
+                messenger.Messenger.Default.Send<string>(Analysis._fileName, MessengerTokens.OnAnalysisWindowReload);
+            }
             IrAnalysisTools.Helpers.SystemHelper.ClearMemory();
         }
 
@@ -48,6 +79,7 @@ namespace IrAnalysisTools.Views
             this.ContentRendered += ReportWindow_ContentRendered;
             Loaded += ReportWindow_Loaded;
             KeyDown += ReportWindow_KeyDown;
+            Closing += ReportWindow_Closing;
         }
 
         private void ReportWindow_KeyDown(object sender, KeyEventArgs e)
@@ -111,47 +143,7 @@ namespace IrAnalysisTools.Views
 
         private void canvas_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (!ctrReport.ReportContentView.Saved)
-            {
-                var fmb = new FlatSaveMessageBox("", App.Current.FindResource("notSaved").ToString());
-                if (fmb.ShowDialog() == true)
-                {
-                    if (fmb.ToSaveFirst)
-                    {
-                        ctrReport.ReportContentView.Save_Click(null, null);
-                    }
-                    if (((App)System.Windows.Application.Current).WinType == 1)
-                    {
-                        Environment.Exit(0);
-                    }
-                    this.Close();
-                    if (CloseToMain)
-                    {
-                        messenger.Messenger.Default.Send(true, MessengerTokens.OnMainWindowShow);
-                    }
-                    else
-                    {
-                        messenger.Messenger.Default.Send<string>(Analysis._fileName, MessengerTokens.OnAnalysisWindowReload);
-                    }
-                }
-
-            }
-            else
-            {
-                if (((App)System.Windows.Application.Current).WinType == 1)
-                {
-                    Environment.Exit(0);
-                }
-                this.Close();
-                if (CloseToMain)
-                {
-                    messenger.Messenger.Default.Send(true, MessengerTokens.OnMainWindowShow);
-                }
-                else
-                {
-                    messenger.Messenger.Default.Send<string>(Analysis._fileName, MessengerTokens.OnAnalysisWindowReload);
-                }
-            }
+            this.Close();
         }
         private void Drag_MouseMove(object sender, MouseEventArgs e)
         {
