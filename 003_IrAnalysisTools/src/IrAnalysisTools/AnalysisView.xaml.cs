@@ -1079,7 +1079,7 @@ namespace IrAnalysisTools
                 viewModel.SaveLCR(imageGrid, viewModel._fileName, false);
 
                 ReportViewModel vm2 = new ReportViewModel();
-                vm2.ReportFilePath = viewModel._fileName.ToString().Split('.')[0] + ".lrp";
+                vm2.ReportFilePath = System.IO.Path.ChangeExtension(viewModel._fileName, ".lrp");
                 messenger.Messenger.Default.Send<object>("", MessengerTokens.OnAnalysisWindowCollapased);
                 ReportWindow win = new ReportWindow(false);
                 win.Show(vm2, viewModel);
