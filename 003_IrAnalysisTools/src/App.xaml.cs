@@ -27,7 +27,7 @@ namespace IrAnalysisTools
         {
             lang = lang == "zh-CN" ? "zh-CN" : "en-US";
             var dictionaries = Application.Current.Resources.MergedDictionaries;
-            var old = dictionaries.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.StartsWith("Lang/"));
+            var old = dictionaries.FirstOrDefault(d => d.Source != null && d.Source.OriginalString.Contains("Lang/"));
             if (old != null)
             {
                 dictionaries.Remove(old);
