@@ -2,10 +2,12 @@ namespace IrAnalysisTools
 {
     using IrAnalysisTools.Helpers;
     using IrAnalysisTools.Models;
+    using IrAnalysisTools.ViewModel;
     using messenger;
     using System;
     using System.Configuration;
     using System.Diagnostics;
+    using System.IO;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -30,6 +32,10 @@ namespace IrAnalysisTools
             {
                 (sender as MenuItem).CommandParameter = dialog.DirectoryPath;
             }
+            else
+            {
+                (sender as MenuItem).CommandParameter = null;
+            }
         }
 
         private void aboutMenuItem_Click(object sender, RoutedEventArgs e)
@@ -50,6 +56,34 @@ namespace IrAnalysisTools
                 this.UpdateSearchHistory();
                 this.txtSearch.Text = "";
                 dataContext.SearchSelectFolder(null, string.Empty);
+            }
+        }
+
+        private void folderTree_Expanded(object sender, RoutedEventArgs e)
+        {
+            ((TreeNodeViewModel)((FrameworkElement)e.OriginalSource).DataContext).GetChildrenCmd.Execute(null);
+        }
+
+        private void folderTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            ((MainViewModel)base.DataContext).SelectFolderChangedCmd.Execute(e.NewValue);
+        }
+
+        /// <summary>
+        /// 从文件列表拖来的文件复制到放下处的文件夹
+        /// </summary>
+        private void folderTree_Drop(object sender, DragEventArgs e)
+        {
+            TreeNodeViewModel node = (e.OriginalSource as FrameworkElement)?.DataContext as TreeNodeViewModel;
+            string file = e.Data.GetData(typeof(string)) as string;
+            if (node != null && File.Exists(file))
+            {
+                string target = Path.Combine(node.NodeTag.ToString(), Path.GetFileName(file));
+                if (!File.Exists(target))
+                {
+                    File.Copy(file, target);
+                    Messenger.Default.Send<object>(target, MessengerTokens.OnFileCopyed);
+                }
             }
         }
 

@@ -13,8 +13,16 @@ namespace IrAnalysisTools.Helpers
     /// </summary>
     public class XmlHelper
     {
-        private static readonly string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PathSet.xml");
+        private static string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PathSet.xml");
         private static XmlHelper config;
+
+        /// <summary>
+        /// 换存储文件 (测试用), 下次 AppConfig() 从它重新读取
+        /// </summary>
+        public static string PathSetFile
+        {
+            set { file = value; config = null; }
+        }
         private readonly List<string>[] lists = { new List<string>(), new List<string>() };
 
         private XmlHelper()

@@ -245,7 +245,8 @@ namespace IrAnalysisTools.ViewModel
 
                             Children.Add(tnvm);
 
-                            this.NodeType = TreeNodeType.Normal;
+                            if (this.NodeType == TreeNodeType.Leaf)
+                                this.NodeType = TreeNodeType.Normal;
                         }
                         catch { }
                     }
@@ -360,7 +361,7 @@ namespace IrAnalysisTools.ViewModel
             {
                 return browserNodeCmd ?? (browserNodeCmd = new RelayCommand(action =>
                 {
-                    System.Diagnostics.Process.Start(NodeTag.ToString());
+                    System.Diagnostics.Process.Start("explorer.exe", new[] { NodeTag.ToString() });
                 }));
             }
         }
@@ -390,8 +391,8 @@ namespace IrAnalysisTools.ViewModel
                 Children.Clear();
                 Children = null;
             }
-            HasChildren = false;
             this.AddFolderNode();
+            HasChildren = Children != null;
         }
 
         /// <summary>

@@ -236,6 +236,11 @@ namespace IrAnalysisTools.Views
             }
         }
 
+        private void bdr_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((sender as Border).DataContext as ListItemViewModel).ClickCmd.Execute(null);
+        }
+
         private void bdr_ContextMenuClosing(object sender, ContextMenuEventArgs e)
         {
             CanAdorner = true;

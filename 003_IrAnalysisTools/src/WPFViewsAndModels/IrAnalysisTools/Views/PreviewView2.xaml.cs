@@ -196,7 +196,7 @@ namespace IrAnalysisTools.Views
                 {
                     mouseClickCount = 0;
 
-                    if (preInfo.DataContext != null && CanLoad == true)
+                    if ((path.EndsWith(".lrp") || preInfo.DataContext != null) && CanLoad == true)
                     {
                         String path1 = path;
                         if (path1.EndsWith(".lrp"))
