@@ -106,6 +106,14 @@ namespace IrAnalysisTools.Tests
             vm.SearchSelectFolder(null, "pump");
             Assert.True(SpinWait.SpinUntil(() => shown().SequenceEqual(new[] { true, true, false, false, false }), 5000), string.Join(",", shown()));
 
+            vm.RefreshSelectFolder(null);                // F5 with "pump" still in the box: the list loads again
+            foreach (var item in items.Take(3))
+            {
+                vm.AddFolderListFiles(item);
+            }
+            Assert.True(vm.FolderListFiles[1].IsVisible);
+            Assert.False(vm.FolderListFiles[2].IsVisible);
+
             vm.SearchSelectFolder(null, string.Empty);   // as cancelSearch_Click
             Assert.True(SpinWait.SpinUntil(() => shown().All(v => v), 5000), string.Join(",", shown()));
         }

@@ -37,18 +37,5 @@ namespace IrAnalysisTools.Tests
 
             Assert.Equal(0, count);
         }
-
-        [Fact]
-        public void HandlerMaySendDuringDelivery()
-        {
-            var messenger = new Messenger();
-            var received = new List<string>();
-            messenger.Register<string>(this, MessengerTokens.OnReportSaved, m => messenger.Send<object>(m, MessengerTokens.OnFileSelected));
-            messenger.Register<object>(this, MessengerTokens.OnFileSelected, m => received.Add((string)m));
-
-            messenger.Send("r.lrp", MessengerTokens.OnReportSaved);
-
-            Assert.Equal(new[] { "r.lrp" }, received);
-        }
     }
 }

@@ -295,7 +295,7 @@ namespace IrAnalysisTools
                     return;
                 }
 
-                bool vis = item.ItemName.IndexOf(_filter) > -1;
+                bool vis = item.ItemName.ToLower().IndexOf(_filter.ToLower()) > -1;
                 item.IsVisible = vis;
                 if (vis) this._filterCount++;
             }
