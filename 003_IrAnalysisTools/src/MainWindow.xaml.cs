@@ -81,8 +81,15 @@ namespace IrAnalysisTools
                 string target = Path.Combine(node.NodeTag.ToString(), Path.GetFileName(file));
                 if (!File.Exists(target))
                 {
-                    File.Copy(file, target);
-                    Messenger.Default.Send<object>(target, MessengerTokens.OnFileCopyed);
+                    try
+                    {
+                        File.Copy(file, target);
+                        Messenger.Default.Send<object>(target, MessengerTokens.OnFileCopyed);
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                        this.tipingView.SetVisible(200, ex.Message);
+                    }
                 }
             }
         }

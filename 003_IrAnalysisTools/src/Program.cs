@@ -9,7 +9,7 @@ namespace IrAnalysisTools
         [STAThread]
         static void Main(string[] args)
         {
-            var processes = System.Diagnostics.Process.GetProcessesByName("IrAnalysisTools");
+            var processes = System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
             var processcount = processes[0].MainWindowTitle;
             var processcount2 = processes.Count();
             if (args.Length > 0)

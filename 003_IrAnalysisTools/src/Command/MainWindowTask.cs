@@ -31,6 +31,7 @@ namespace IrAnalysisTools
         object _cancelLockAdd;
         CancellationTokenSource _ctsAdd;
         bool _addNewTask;
+        int _addGeneration;
 
 
         public MainWindowTask(MainViewModel mwm)
@@ -45,6 +46,7 @@ namespace IrAnalysisTools
             _addNewTask = true;
             lock (_addingLock)
             {
+                _addGeneration++;
                 if(action!=null)
                 {
                     action.Invoke();
@@ -75,8 +77,17 @@ namespace IrAnalysisTools
             }
 
          
-            string[] folders = Directory.GetDirectories(folderPath);
-            string[] files = Directory.GetFiles(folderPath);
+            string[] folders;
+            string[] files;
+            try
+            {
+                folders = Directory.GetDirectories(folderPath);
+                files = Directory.GetFiles(folderPath);
+            }
+            catch (UnauthorizedAccessException)//没有权限的文件夹跳过
+            {
+                return;
+            }
             if (files.Length > 0)//先对Files进行处理
             {
                 int filecount = 0;
@@ -174,6 +185,7 @@ namespace IrAnalysisTools
                         if(!_addNewTask)
                         {
                             ListItemViewModel itemVM = new ListItemViewModel();
+                            int generation = _addGeneration;
                             if (Path.HasExtension(pathinfo.path) && pathinfo.type == 1)
                             {
                                 itemVM.ItemType = ListItemType.File;
@@ -206,7 +218,7 @@ namespace IrAnalysisTools
                             {
                                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                 {
-                                    if (!_addNewTask)
+                                    if (!_addNewTask && generation == _addGeneration)
                                     {
                                         mwm.AddFolderListFiles(itemVM);
                                     }

@@ -20,6 +20,7 @@ namespace IrAnalysisTools.ValueConverter
                     {
                         MemoryStream ms = new MemoryStream();
                         img.Save(ms, ImageFormat.Png);
+                        ms.Position = 0;
                         return BitmapFrame.Create(ms);
                     }
                 }

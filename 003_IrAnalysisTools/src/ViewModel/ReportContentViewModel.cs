@@ -261,6 +261,7 @@ namespace IrAnalysisTools.ViewModels
             }
             else
             {
+                SelectedIndex = PdfCollection.Count - 1;//新页追加在末尾，下面的SelectedIndex++选中它
                 page.CurrentPage = SelectedIndex + 1;
                 PdfCollection.Add(new PDFItemViewModel { Page = page });
             }
@@ -287,6 +288,7 @@ namespace IrAnalysisTools.ViewModels
             }
             else
             {
+                SelectedIndex = PdfCollection.Count - 1;//新页追加在末尾，下面的SelectedIndex++选中它
                 page.CurrentPage = SelectedIndex + 1;
                 PdfCollection.Add(new PDFItemViewModel { Page = page });
             }

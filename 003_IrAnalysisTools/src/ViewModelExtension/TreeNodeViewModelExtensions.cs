@@ -14,7 +14,15 @@ namespace IrAnalysisTools.ViewModelExtension
             var parentPath = nodevm.NodeTag.ToString();
             if (!Directory.Exists(parentPath))
                 return;
-            var directories = Directory.GetDirectories(parentPath);
+            string[] directories;
+            try
+            {
+                directories = Directory.GetDirectories(parentPath);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return;
+            }
             if(directories.Length !=0 && nodevm.Children == null)
             {
                 nodevm.Children = new ObservableCollection<TreeNodeViewModel>();
@@ -25,7 +33,16 @@ namespace IrAnalysisTools.ViewModelExtension
                     node.NodeTag = path;
                     node.NodeType = TreeNodeType.Normal;
                     node.Parent = nodevm;
-                    if(Directory.GetDirectories(path).Length !=0)
+                    bool hasChildren;
+                    try
+                    {
+                        hasChildren = Directory.GetDirectories(path).Length != 0;
+                    }
+                    catch (UnauthorizedAccessException)//没有权限的文件夹不展开
+                    {
+                        hasChildren = false;
+                    }
+                    if(hasChildren)
                     {
                         node.HasChildren = true;
                     }

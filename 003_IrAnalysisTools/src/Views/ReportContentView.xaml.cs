@@ -196,7 +196,7 @@ namespace IrAnalysisTools.Views
                 if(File.Exists(reportFilePath))
                 {
                     var json = string.Empty;
-                    using(FileStream fs = new FileStream(reportFilePath, FileMode.Open))
+                    using(FileStream fs = new FileStream(reportFilePath, FileMode.Open, FileAccess.Read))
                     {
                         using(var sr = new StreamReader(fs, Encoding.UTF8))
                         {

@@ -248,7 +248,10 @@ namespace IrAnalysisTools.ViewModel
                             if (this.NodeType == TreeNodeType.Leaf)
                                 this.NodeType = TreeNodeType.Normal;
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            FlatMessageBox.Show(ex.Message);
+                        }
                     }
                 }));
             }
@@ -275,8 +278,14 @@ namespace IrAnalysisTools.ViewModel
                             d1.MoveTo(newname);
                             this.NodeName = SubDirectory.Instance.DirName;
                             this.NodeTag = newname;
+                            if (this.Children != null)
+                                this.RefreshNode();//子节点的路径随新名称更新
+                            messenger.Messenger.Default.Send(this, MessengerTokens.OnFolderRenamed);
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            FlatMessageBox.Show(ex.Message);
+                        }
                     }
                 }));
             }

@@ -84,7 +84,7 @@ namespace IrAnalysisTools.Views
 
         private void ReportWindow_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape && this.WindowState == WindowState.Maximized)
+            if (e.Key == Key.Escape && currentState == WindowState.Maximized)
             {
                 SetMin();
             }

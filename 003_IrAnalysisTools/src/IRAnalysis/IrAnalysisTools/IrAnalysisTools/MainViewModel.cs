@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using IrAnalysisTools.Controls;
@@ -298,6 +299,7 @@ namespace IrAnalysisTools
                 bool vis = item.ItemName.ToLower().IndexOf(_filter.ToLower()) > -1;
                 item.IsVisible = vis;
                 if (vis) this._filterCount++;
+                if (_folder != null) _folder.IsVisible = this._filterCount > 0;
             }
         }
         /// <summary>
@@ -398,7 +400,10 @@ namespace IrAnalysisTools
                 if (string.IsNullOrWhiteSpace(path) || (!Directory.Exists(path)))
                     return;
                 if(fileWatcher!=null)
+                {
                     fileWatcher.EnableRaisingEvents = false;
+                    fileWatcher.Dispose();
+                }
                 fileWatcher = new FileSystemWatcher();
                 fileWatcher.IncludeSubdirectories = true;
                 fileWatcher.Path = path;
@@ -424,14 +429,14 @@ namespace IrAnalysisTools
                 var ext = System.IO.Path.GetExtension(e.FullPath).ToUpper();
                 if (ext == ".JPG" || ext == ".PNG" || ext == ".LCR" || ext == ".JPEG" || ext == ".LRP")
                 {
-                    foreach (var item in FolderListFiles)
+                    foreach (var item in System.Windows.Application.Current.Dispatcher.Invoke(() => FolderListFiles.ToArray()))
                     {
                         if (item.ItemType == ListItemType.File && e.OldFullPath == item.ItemPath)
                         {
                             System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
                             {
                                 item.ItemPath = e.FullPath;
-                                item.ItemName = e.Name;
+                                item.ItemName = System.IO.Path.GetFileName(e.FullPath);
                             }));
 
                             break;
@@ -447,7 +452,7 @@ namespace IrAnalysisTools
                 var ext =  System.IO.Path.GetExtension(e.FullPath).ToUpper();
                 if (ext == ".JPG" || ext == ".PNG" || ext == ".LCR" || ext == ".JPEG" || ext == ".LRP")
                 {
-                    foreach (var item in FolderListFiles)
+                    foreach (var item in System.Windows.Application.Current.Dispatcher.Invoke(() => FolderListFiles.ToArray()))
                     {
                         if (item.ItemType == ListItemType.File && e.FullPath == item.ItemPath)
                         {
@@ -470,7 +475,7 @@ namespace IrAnalysisTools
                 if (ext == ".JPG" || ext == ".PNG" || ext == ".LCR" || ext == ".JPEG" || ext == ".LRP")
                 {
                     Thread.Sleep(200);
-                    foreach (var item in FolderListFiles)
+                    foreach (var item in System.Windows.Application.Current.Dispatcher.Invoke(() => FolderListFiles.ToArray()))
                     {
                         if (item.ItemType == ListItemType.Folder && System.IO.Path.GetDirectoryName(e.FullPath) == item.ItemPath)
                         {
@@ -551,6 +556,7 @@ namespace IrAnalysisTools
                 if (fileWatcher != null)
                 {
                     fileWatcher.EnableRaisingEvents = false;
+                    fileWatcher.Dispose();
                     folderWatcherDictionary.Remove(path);
                 }
             }

@@ -87,6 +87,7 @@ namespace IrAnalysisTools
                     {
                         MemoryStream ms = new MemoryStream();
                         thumb.Save(ms, ImageFormat.Png);
+                        ms.Position = 0;
                         return BitmapFrame.Create(ms);
                     }
                 }
@@ -103,7 +104,7 @@ namespace IrAnalysisTools
                 if (File.Exists(reportFilePath))
                 {
                     string content =string.Empty;
-                    using (FileStream fs = new FileStream(reportFilePath, FileMode.Open))
+                    using (FileStream fs = new FileStream(reportFilePath, FileMode.Open, FileAccess.Read))
                     {
                         using (StreamReader sr = new StreamReader(fs, Encoding.UTF8))
                         {
@@ -146,7 +147,7 @@ namespace IrAnalysisTools
             for (int i = 0; i < pathes.Count;i++ )
             {
                 var itemVM = new ListItemViewModel();
-                if (System.IO.Path.HasExtension(pathes[i]))
+                if (File.Exists(pathes[i]))
                 {
                     itemVM.ItemType = ListItemType.File;
                     itemVM.ItemName = System.IO.Path.GetFileName(pathes[i]);

@@ -66,7 +66,8 @@ namespace IrAnalysisTools.Views
             info.mwm = mwm;
             info.position = positionList;
             info.exHeight = exHeightList;
-            infos.Enqueue(info);
+            lock (locker)
+                infos.Enqueue(info);
             MyResetEvent.Set();
         }
 
@@ -101,15 +102,20 @@ namespace IrAnalysisTools.Views
                 }
                 if (infos.Count == 0)
                     MyResetEvent.WaitOne();
-                while (infos.Count > 3)
+                lock (locker)
                 {
-                    infos.Dequeue();
+                    while (infos.Count > 3)
+                    {
+                        infos.Dequeue();
+                    }
                 }
                 lock (_addingLock)
                 {
                     if (infos.Count > 0)
                     {
-                        ScrollInfo info = infos.Dequeue();
+                        ScrollInfo info;
+                        lock (locker)
+                            info = infos.Dequeue();
                         double temp = (info.position / (info.exHeight));
                         int temp1 = (int)(info.mwm.FolderListFiles.Count * temp);
                         int fetch = temp1 + 100;

@@ -86,7 +86,7 @@ namespace IrAnalysisTools.Views
                 CanLoad = false;
                 return;
             }
-            if (path.EndsWith(".lrp"))
+            if (path.ToLower().EndsWith(".lrp"))
             {
                 CanLoad = true;
                 tipGrid.Visibility = Visibility.Collapsed;
@@ -196,10 +196,10 @@ namespace IrAnalysisTools.Views
                 {
                     mouseClickCount = 0;
 
-                    if ((path.EndsWith(".lrp") || preInfo.DataContext != null) && CanLoad == true)
+                    if ((path.ToLower().EndsWith(".lrp") || preInfo.DataContext != null) && CanLoad == true)
                     {
                         String path1 = path;
-                        if (path1.EndsWith(".lrp"))
+                        if (path1.ToLower().EndsWith(".lrp"))
                         {
                             ReportViewModel rvm = new ReportViewModel();
                             rvm.ReportFilePath = path1;
@@ -217,7 +217,10 @@ namespace IrAnalysisTools.Views
                                 Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
                                 XmlHelper.AppConfig().AttachPath(1, -1, path);
                             }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                FlatMessageBox.Show(ex.Message);
+                            }
                         }
                     }
                     else
@@ -230,8 +233,9 @@ namespace IrAnalysisTools.Views
                             nAW.Show();
                             Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            FlatMessageBox.Show(ex.Message);
                         }
                     }
                 }
