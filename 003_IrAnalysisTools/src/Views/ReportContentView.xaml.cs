@@ -1316,6 +1316,7 @@ namespace IrAnalysisTools.Views
                     }
                     catch(Exception)
                     {
+                        SetTipVisible(0, "SaveReport", false);//文件已保存，只是页面重建失败
                     }
 
                     Messenger.Default.Send<object>(path, MessengerTokens.OnReportSaved);
