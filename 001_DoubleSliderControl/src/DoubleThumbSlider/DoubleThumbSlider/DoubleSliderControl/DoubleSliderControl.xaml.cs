@@ -165,6 +165,12 @@ namespace DoubleThumbSlider
                     end = start + slider.IntervalValue;
                 }
             }
+            //修正后的开始值写回属性，由写回引起的这次回调绘制并发出事件（最大最小之间放不下间隔时不写回，免得来回修正）
+            if (start != slider.StartValue && start >= slider.Minimum)
+            {
+                slider.SetValue(DoubleSliderControl.StartValueProperty, start);
+                return;
+            }
 
             double total = slider.Maximum - slider.Minimum;
             try
@@ -243,6 +249,12 @@ namespace DoubleThumbSlider
                 {
                     start = end - slider.IntervalValue;
                 }
+            }
+            //修正后的结束值写回属性，由写回引起的这次回调绘制并发出事件（最大最小之间放不下间隔时不写回，免得来回修正）
+            if (end != slider.EndValue && end <= slider.Maximum)
+            {
+                slider.SetValue(DoubleSliderControl.EndValueProperty, end);
+                return;
             }
 
             double total = slider.Maximum - slider.Minimum;
