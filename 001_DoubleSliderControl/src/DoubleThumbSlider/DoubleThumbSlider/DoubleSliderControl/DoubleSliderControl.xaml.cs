@@ -106,7 +106,8 @@ namespace DoubleThumbSlider
                 Canvas.SetLeft(slider.ThumbRect1, startPos);
 
 
-                slider.DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(slider.bgRect);
+                double decreaseWidth = startPos - Canvas.GetLeft(slider.bgRect);
+                slider.DecreaseRepeatButton.Width = decreaseWidth < 0 ? 0 : decreaseWidth;
                 Canvas.SetLeft(slider.DecreaseRepeatButton, Canvas.GetLeft(slider.bgRect));
 
                 double increaseWidth = Canvas.GetLeft(slider.bgRect) + slider.bgRect.Width - endPos;
@@ -482,7 +483,7 @@ namespace DoubleThumbSlider
 
 
 
-            DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(this.bgRect);
+            DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(this.bgRect) < 0 ? 0 : startPos - Canvas.GetLeft(this.bgRect);
             Canvas.SetLeft(DecreaseRepeatButton, Canvas.GetLeft(this.bgRect));
 
             double value = radius + bgWidth - endPos;
