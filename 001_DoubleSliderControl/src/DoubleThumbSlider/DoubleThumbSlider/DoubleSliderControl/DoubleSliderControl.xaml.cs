@@ -465,7 +465,7 @@ namespace DoubleThumbSlider
             bgRight = bgLeft + bgRect.Width;
             this.bgWidth = bgRect.Width;
 
-            double bgWidth = e.NewSize.Width - this.bgCanvas.Height;
+            double bgWidth = this.SliderWidth;
             double canvasH = this.bgCanvas.Height;
             double radius = canvasH / 2;   //圆的半径
             double total = this.Maximum - this.Minimum;
