@@ -182,6 +182,11 @@ namespace DrawingLib
                         BorderThickness = new Thickness(1)
                     };
                 }
+                else
+                {
+                    dmu = false;
+                    return;
+                }
                 AddRect(infoRect);
                 Canvas.SetLeft(infoRect, startPoint.X);
                 Canvas.SetTop(infoRect, startPoint.Y);
