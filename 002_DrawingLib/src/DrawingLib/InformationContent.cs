@@ -49,6 +49,7 @@ namespace DrawingLib
             if (ContentEdit != null)
             {
                 ContentEdit.ContextMenu = null;
+                ContentEdit.LostFocus += new RoutedEventHandler(ContentEdit_LostFocus);
             }
         }
 
@@ -90,7 +91,11 @@ namespace DrawingLib
 
         void ContentEdit_LostFocus(object sender, RoutedEventArgs e)
         {
-            IsEditing = false;
+            // 焦点换到框内另一个输入框时仍在编辑
+            if (!ContentEdit.IsKeyboardFocusWithin)
+            {
+                IsEditing = false;
+            }
         }
     }
 }
