@@ -106,7 +106,8 @@ namespace DoubleThumbSlider
                 Canvas.SetLeft(slider.ThumbRect1, startPos);
 
 
-                slider.DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(slider.bgRect);
+                double decreaseWidth = startPos - Canvas.GetLeft(slider.bgRect);
+                slider.DecreaseRepeatButton.Width = decreaseWidth < 0 ? 0 : decreaseWidth;
                 Canvas.SetLeft(slider.DecreaseRepeatButton, Canvas.GetLeft(slider.bgRect));
 
                 double increaseWidth = Canvas.GetLeft(slider.bgRect) + slider.bgRect.Width - endPos;
@@ -164,6 +165,12 @@ namespace DoubleThumbSlider
                 {
                     end = start + slider.IntervalValue;
                 }
+            }
+            //修正后的开始值写回属性，由写回引起的这次回调绘制并发出事件（最大最小之间放不下间隔时不写回，免得来回修正）
+            if (start != slider.StartValue && start >= slider.Minimum)
+            {
+                slider.SetValue(DoubleSliderControl.StartValueProperty, start);
+                return;
             }
 
             double total = slider.Maximum - slider.Minimum;
@@ -243,6 +250,12 @@ namespace DoubleThumbSlider
                 {
                     start = end - slider.IntervalValue;
                 }
+            }
+            //修正后的结束值写回属性，由写回引起的这次回调绘制并发出事件（最大最小之间放不下间隔时不写回，免得来回修正）
+            if (end != slider.EndValue && end <= slider.Maximum)
+            {
+                slider.SetValue(DoubleSliderControl.EndValueProperty, end);
+                return;
             }
 
             double total = slider.Maximum - slider.Minimum;
@@ -452,7 +465,7 @@ namespace DoubleThumbSlider
             bgRight = bgLeft + bgRect.Width;
             this.bgWidth = bgRect.Width;
 
-            double bgWidth = e.NewSize.Width - this.bgCanvas.Height;
+            double bgWidth = this.SliderWidth;
             double canvasH = this.bgCanvas.Height;
             double radius = canvasH / 2;   //圆的半径
             double total = this.Maximum - this.Minimum;
@@ -470,7 +483,7 @@ namespace DoubleThumbSlider
 
 
 
-            DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(this.bgRect);
+            DecreaseRepeatButton.Width = startPos - Canvas.GetLeft(this.bgRect) < 0 ? 0 : startPos - Canvas.GetLeft(this.bgRect);
             Canvas.SetLeft(DecreaseRepeatButton, Canvas.GetLeft(this.bgRect));
 
             double value = radius + bgWidth - endPos;
