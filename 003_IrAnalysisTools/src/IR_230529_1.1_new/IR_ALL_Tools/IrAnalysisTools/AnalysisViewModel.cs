@@ -4038,7 +4038,7 @@ namespace IrAnalysisTools
             {
                 case '∈':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
-                            , AlertVMList[0].AlertColor + AlertVMList[0].AlertColor2,Colors.Transparent);
+                            , AlertVMList[0].AlertColor,Colors.Transparent);
                     break;
                 case '>':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MaxValue)
