@@ -326,7 +326,7 @@ namespace IrAnalysisTools.Helpers
         [FieldOffset(0)]
         public SDK_BOX stBox;
         [FieldOffset(0)]
-        public SDK_OTHERS stOthers;
+        public unsafe fixed byte stOthers[32]; // SDK_OTHERS.abData as a value: an array reference can't overlap the other shapes
     }
     /// <summary>
     /// 测温对象（点、矩形、线等）的参数（无法手动封送）
