@@ -2429,8 +2429,11 @@ namespace IrAnalysisTools
                 extTmpImgInfo.usWidth = _imgWidth;
                 extTmpImgInfo.usHeight = _imgHeight;
                 extTmpImgInfo.usStride = (UInt16)(_imgWidth * 3);
-                extTmpImgInfo.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(visBuf, 0);
-                if (IrAnalysisSDKHelper.IR_SDK_NewImage(_lffHandle, ref extTmpImgInfo) == 0)
+                GCHandle pin = GCHandle.Alloc(visBuf, GCHandleType.Pinned);
+                extTmpImgInfo.pucData = pin.AddrOfPinnedObject();
+                Int32 ret = IrAnalysisSDKHelper.IR_SDK_NewImage(_lffHandle, ref extTmpImgInfo);
+                pin.Free();
+                if (ret == 0)
                 {
                     return visBuf;
                 }
@@ -3009,6 +3012,7 @@ namespace IrAnalysisTools
 
             FormatConvertedBitmap source = null;
             IntPtr pucData = IntPtr.Zero;
+            GCHandle pin = default(GCHandle);
             try
             {
                 BitmapSource extSource = new BitmapImage(new Uri(@"Images\markT.png", UriKind.Relative));
@@ -3026,7 +3030,8 @@ namespace IrAnalysisTools
                 Int32 width = source.PixelWidth;
                 Byte[] visBuf = new Byte[width * height * 3];
                 source.CopyPixels(visBuf, width * 3, 0);
-                pucData = Marshal.UnsafeAddrOfPinnedArrayElement(visBuf, 0);
+                pin = GCHandle.Alloc(visBuf, GCHandleType.Pinned);
+                pucData = pin.AddrOfPinnedObject();
 
                 ExtImageSource = sourceFrmVisual;
                 this.OnPropertyChanged("ExtImageSource");
@@ -3052,6 +3057,7 @@ namespace IrAnalysisTools
             IntPtr ptrCmtStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
             Marshal.StructureToPtr(extTmpInfo, ptrCmtStr, false);
             Int32 nResult = IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
+            pin.Free();
             Boolean isOK = false;
             if (nResult == 0)
             {
@@ -3143,8 +3149,11 @@ namespace IrAnalysisTools
                 extTmpImgInfo.usWidth = (UInt16)(_rawWidth * (Int32)fac);
                 extTmpImgInfo.usHeight = (UInt16)(_rawHeight * (Int32)fac);
                 extTmpImgInfo.usStride = (UInt16)(_rawWidth * 3 * (Int32)fac);
-                extTmpImgInfo.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(irBuffer, 0);
-                if (IrAnalysisSDKHelper.IR_SDK_GetIRImage(_lffHandle, ref extTmpImgInfo) == 0)
+                GCHandle pin = GCHandle.Alloc(irBuffer, GCHandleType.Pinned);
+                extTmpImgInfo.pucData = pin.AddrOfPinnedObject();
+                Int32 ret = IrAnalysisSDKHelper.IR_SDK_GetIRImage(_lffHandle, ref extTmpImgInfo);
+                pin.Free();
+                if (ret == 0)
                 {
                     _imgWidth = extTmpImgInfo.usWidth;
                     _imgHeight = extTmpImgInfo.usHeight;
@@ -3301,6 +3310,7 @@ namespace IrAnalysisTools
             SDK_MEASURE measure;
             measure = new SDK_MEASURE();
             measure.uiNum = (UInt32)AreaList.Count;
+            List<GCHandle> pins = new List<GCHandle>();
             if (AreaList.Count > 0)
             {
                 SDK_PSTOBJECT[] pPstObject = new SDK_PSTOBJECT[AreaList.Count];
@@ -3385,10 +3395,8 @@ namespace IrAnalysisTools
                                 }
                                 vs[count].x = (UInt16)area.XList[0];
                                 vs[count].y = (UInt16)area.YList[0];
-                                fixed (void* pv = vs)
-                                {
-                                    stockPoly.pData = new IntPtr(pv);
-                                }
+                                pins.Add(GCHandle.Alloc(vs, GCHandleType.Pinned));
+                                stockPoly.pData = pins[pins.Count - 1].AddrOfPinnedObject();
 
                                 Byte[] stockPolyByte = StructToBytes(stockPoly);
                                 Array.Copy(stockPolyByte, pPstObject[i].stockData.abData, stockPolyByte.Length);
@@ -3405,7 +3413,8 @@ namespace IrAnalysisTools
                     Byte[] buff = StructToBytes(pPstObject[i]);
                     Array.Copy(buff, 0, pstObject, i * pStructureSize, buff.Length);
                 }
-                measure.pstObject = Marshal.UnsafeAddrOfPinnedArrayElement(pstObject, 0);
+                pins.Add(GCHandle.Alloc(pstObject, GCHandleType.Pinned));
+                measure.pstObject = pins[pins.Count - 1].AddrOfPinnedObject();
             }
             else
             {
@@ -3424,6 +3433,7 @@ namespace IrAnalysisTools
             IntPtr ptrMeasureStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
             Marshal.StructureToPtr(extTmpInfo, ptrMeasureStr, false);
             IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
+            pins.ForEach(pin => pin.Free());
 
             Marshal.FreeHGlobal(ptrMeasure);
             Marshal.FreeHGlobal(ptrMeasureStr);
