@@ -156,6 +156,10 @@ namespace IrAnalysisTools
                         if (msgbox.ToSaveFirst)
                         {
                             avm.SaveLCR(analysisview.imageGrid, avm._fileName, false);
+                            if (!avm.Saved)
+                            {
+                                return;
+                            }
                         }
                         Close();
                         Messenger.Default.Send(true, MessengerTokens.OnMainWindowShow);

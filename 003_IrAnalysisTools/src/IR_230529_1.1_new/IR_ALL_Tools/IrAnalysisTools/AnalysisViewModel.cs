@@ -1499,8 +1499,10 @@ namespace IrAnalysisTools
 
             SetAGCInfo(WideTempAuto, WideUpperTemp, WideLowerTemp, true);
             SetColorPaleteIndex(PaletteIndex);
-            OnSaveCommandExecute(fileName, tip);
-            Saved = true;
+            if (OnSaveCommandExecute(fileName, tip))
+            {
+                Saved = true;
+            }
         }
 
         /// <summary>
@@ -1544,7 +1546,8 @@ namespace IrAnalysisTools
         /// </summary>
         /// <param name="filename"></param>
         /// <param name="tip"></param>
-        private void OnSaveCommandExecute(String filename,bool tip)
+        /// <returns>是否已写入文件</returns>
+        private Boolean OnSaveCommandExecute(String filename,bool tip)
         {
             try
             {
@@ -1555,11 +1558,13 @@ namespace IrAnalysisTools
                         OnSaved(ExtImageSource);
                     if (tip)
                         FlatMessageBox.Show(Application.Current.FindResource("SavePicDemo").ToString());
+                    return true;
                 }
             }
             catch (Exception)
             {
             }
+            return false;
         }
 
         public event Action<ImageSource> OnSaved;
