@@ -2646,14 +2646,14 @@ namespace IrAnalysisTools
                 {
                     SDK_ENV_INFO EnvInfo = (SDK_ENV_INFO)Marshal.PtrToStructure(extTmpInfo.pvData, new SDK_ENV_INFO().GetType());
                     Emissivity = EnvInfo.fEmissivity;
-                    Distance = EnvInfo.fDistance;
+                    Distance = DUnitChangeTool(DistanceUnit.Metre, currentDUnit, EnvInfo.fDistance);
                     Humidity = EnvInfo.fHumidity;
-                    WinTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fWinTemp);
+                    WinTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fWinTemp);
                     WinTrans = EnvInfo.fWinTrans;
                     WinRefl = EnvInfo.fWinRefl;
-                    AtmTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fAtmTemp);
+                    AtmTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fAtmTemp);
                     AtmTrans = EnvInfo.fAtmTrans;
-                    BkgTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fBkgTemp);
+                    BkgTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fBkgTemp);
                 }
             }
         }
@@ -3734,8 +3734,8 @@ namespace IrAnalysisTools
                     {
                         GpsInfoVM.Longitude = null;
                     }
-                    GpsInfoVM.Altitude = GpsInfo.Altitude;
-                    if (GpsInfoVM.Altitude == -99999)
+                    GpsInfoVM.Altitude = DUnitChangeTool(DistanceUnit.Metre, currentDUnit, GpsInfo.Altitude);
+                    if (GpsInfo.Altitude == -99999)
                     {
                         GpsInfoVM.Altitude = null;
                     }
