@@ -2246,7 +2246,19 @@ namespace IrAnalysisTools
                         gy = new EllipseGeometry(new Rect(new Point(x1, y1), new Point(x2, y2)));
                         break;
                     case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
-
+                        if (areaInfo.XList.Count > 0)
+                        {
+                            Point[] ps = new Point[areaInfo.XList.Count];
+                            for (int n = 0; n < ps.Length; n++)
+                            {
+                                ps[n] = new Point(areaInfo.XList[n], areaInfo.YList[n]);
+                            }
+                            x1 = areaInfo.XList.Min();
+                            x2 = areaInfo.XList.Max();
+                            y1 = areaInfo.YList.Min();
+                            y2 = areaInfo.YList.Max();
+                            gy = new PathGeometry(new[] { new PathFigure(ps[0], new[] { new PolyLineSegment(ps, true) }, true) });
+                        }
                         break;
                 }
                 for (int j = (Int32)x1; j <= x2; j++)
