@@ -60,7 +60,7 @@ namespace IrAnalysisTools
         }
         public void ShowFile(string filename)
         {
-            AnalysisViewModel avm = new AnalysisViewModel();
+            this.fileName = filename;
             if (avm.PreloadLcr(filename))
             {
                 this.analysisview.DataContext = avm;
