@@ -83,7 +83,7 @@ namespace IrAnalysisTools
         /// <param name="e"></param>
         private void AnalysisWindow_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape && WindowState == WindowState.Maximized)
+            if (e.Key == Key.Escape && currentState == WindowState.Maximized)
             {
                 SetMin();
             }
