@@ -2995,7 +2995,7 @@ namespace IrAnalysisTools
                             {
                                 WriteableBitmap plate = new WriteableBitmap(TmpImgInfo.usWidth, TmpImgInfo.usHeight, 96, 96, PixelFormats.Bgr24, null);
                                 plate.Lock();
-                                plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), image, plate.BackBufferStride, 0);
+                                plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), image, plate.PixelWidth * 3, 0);
                                 plate.Unlock();
 
                                 return plate;
@@ -3181,7 +3181,7 @@ namespace IrAnalysisTools
                         {
                             WriteableBitmap plate = new WriteableBitmap(_rawWidth * (Int32)fac, _rawHeight * (Int32)fac, 96, 96, PixelFormats.Bgr24, null);
                             plate.Lock();
-                            plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), irBuffer, plate.BackBufferStride, 0);
+                            plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), irBuffer, plate.PixelWidth * 3, 0);
                             plate.Unlock();
 
                             return plate;
@@ -3871,7 +3871,7 @@ namespace IrAnalysisTools
                 {
                     WriteableBitmap plate = new WriteableBitmap(width, height, 96, 96, PixelFormats.Rgb24, null);
                     plate.Lock();
-                    plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), buf, plate.BackBufferStride, 0);
+                    plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), buf, plate.PixelWidth * 3, 0);
                     plate.Unlock();
 
                     return plate;
@@ -4893,7 +4893,7 @@ namespace IrAnalysisTools
                     // 可见光
                     WriteableBitmap platevis = new WriteableBitmap((Int32)_imgWidth, (Int32)_imgHeight, 96, 96, PixelFormats.Bgr24, null);
                     platevis.Lock();
-                    platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.BackBufferStride, 0);
+                    platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.PixelWidth * 3, 0);
                     platevis.Unlock();
 
                     return platevis;

@@ -97,7 +97,7 @@ namespace IrAnalysisTools.Controls
                             {
                                 WriteableBitmap bmp = new WriteableBitmap(this.width, this.height, 96, 96, PixelFormats.Rgb24, null);
                                 bmp.Lock();
-                                bmp.WritePixels(new System.Windows.Int32Rect(0, 0, bmp.PixelWidth, bmp.PixelHeight), bArr, bmp.BackBufferStride, 0);
+                                bmp.WritePixels(new System.Windows.Int32Rect(0, 0, bmp.PixelWidth, bmp.PixelHeight), bArr, bmp.PixelWidth * 3, 0);
                                 bmp.Unlock();
                                 tiffImage.Source = bmp;
                             }
