@@ -103,6 +103,7 @@ namespace IrAnalysisTools.Controls
                             }
                             catch (Exception)
                             {
+                                MessageBox.Show("解析失败!");
                             }
                         }
                     }
