@@ -87,6 +87,7 @@ namespace IrAnalysisTools.Controls
                                 dt.Rows.Add(dr);
                             }
                             sv2.ItemsSource=dt.DefaultView;
+                            sv2.LoadingRow -= Sv2_LoadingRow;
                             sv2.LoadingRow += Sv2_LoadingRow;
 
                             //transfrom
