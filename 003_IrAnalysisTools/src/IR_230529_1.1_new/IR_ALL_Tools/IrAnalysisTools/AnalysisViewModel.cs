@@ -3630,7 +3630,7 @@ namespace IrAnalysisTools
                     }
                     else
                     {
-                        int factor = (int)Math.Round((double)640 / _imgWidth);
+                        int factor = (int)Math.Round((double)640 / _rawWidth);
                         MagnificalInfraredSource = null;
                         MagnificalInfraredSource = GetRawImage(factor);
                         FusionVMList[0].ZoomFactor = factor;
