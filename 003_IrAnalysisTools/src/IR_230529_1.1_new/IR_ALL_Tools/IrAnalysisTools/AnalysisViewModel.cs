@@ -2488,8 +2488,8 @@ namespace IrAnalysisTools
             Trace.WriteLine("SDK_GetTemp:" + watch.ElapsedMilliseconds + "ms");
             if (r == 0)
             {
-                Single max = -20;
-                Single min = 200;
+                Single max = -300;
+                Single min = 1000;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < afTemp.Length; i++)
