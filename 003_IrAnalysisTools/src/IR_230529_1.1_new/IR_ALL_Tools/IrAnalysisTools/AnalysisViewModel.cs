@@ -2338,6 +2338,7 @@ namespace IrAnalysisTools
                 Single max = -300;
                 Single min = 1000;
                 Single average = 0;
+                Int32 count = 0;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < AreaPoints.Count; i++)
@@ -2348,6 +2349,10 @@ namespace IrAnalysisTools
                         continue;
                     }
                     yPts[i] = (UInt16)(AreaPoints[i].Y / accuracy);
+                    if (yPts[i] > (_rawHeight - 1))
+                    {
+                        continue;
+                    }
                     Int32 posIndex = (yPts[i] * _rawWidth + xPts[i]);
 
                     fTemp[i] = afTemp[posIndex];
@@ -2362,8 +2367,9 @@ namespace IrAnalysisTools
                         indexMin = i;
                     }
                     average += fTemp[i];
+                    count++;
                 }
-                average = average / fTemp.Length;
+                average = average / count;
                 areaInfo.MaxTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, max);
                 areaInfo.MinTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, min);
                 areaInfo.AvgTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, average);
@@ -2593,6 +2599,7 @@ namespace IrAnalysisTools
                 Single max = -300;
                 Single min = 1000;
                 Single average = 0;
+                Int32 count = 0;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < AreaPoints.Count; i++)
@@ -2603,6 +2610,10 @@ namespace IrAnalysisTools
                         continue;
                     }
                     yPts[i] = (UInt16)(AreaPoints[i].Y / accuracy);
+                    if (yPts[i] > (_rawHeight - 1))
+                    {
+                        continue;
+                    }
                     Int32 posIndex = (yPts[i] * _rawWidth + xPts[i]);
 
                     fTemp[i] = afTemp[posIndex];
@@ -2617,8 +2628,9 @@ namespace IrAnalysisTools
                         indexMin = i;
                     }
                     average += fTemp[i];
+                    count++;
                 }
-                average = average / fTemp.Length;
+                average = average / count;
                 areaInfo.MaxTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, max);
                 areaInfo.MinTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, min);
                 areaInfo.AvgTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, average);
