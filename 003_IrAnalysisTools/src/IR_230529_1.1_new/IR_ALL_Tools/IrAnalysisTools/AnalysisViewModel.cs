@@ -1036,7 +1036,7 @@ namespace IrAnalysisTools
                             }
                             catch (Exception )
                             {
-                                return;
+                                continue;
                             }
                             if (textArea != null)
                             {
@@ -1061,7 +1061,7 @@ namespace IrAnalysisTools
                             }
                             catch (Exception)
                             {
-                                return;
+                                continue;
                             }
                         }
                         // set these to -1,-1 to avoid Point is not a valid value for MaxTemp message
