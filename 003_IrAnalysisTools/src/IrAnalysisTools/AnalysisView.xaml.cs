@@ -509,7 +509,7 @@ namespace IrAnalysisTools
         #region text palettes 绑定
         private void lowerText_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key == Key.OemPeriod || e.Key == Key.OemMinus))
+            if (((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key == Key.OemPeriod || e.Key == Key.OemMinus)) && e.KeyboardDevice.Modifiers != ModifierKeys.Shift)
             {
                 e.Handled = false;
                 return;
@@ -599,7 +599,7 @@ namespace IrAnalysisTools
 
         private void upperText_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key == Key.OemPeriod || e.Key == Key.OemMinus))
+            if (((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key == Key.OemPeriod || e.Key == Key.OemMinus)) && e.KeyboardDevice.Modifiers != ModifierKeys.Shift)
             {
                 e.Handled = false;
                 return;
