@@ -60,7 +60,7 @@ namespace IrAnalysisTools
         }
         public void ShowFile(string filename)
         {
-            AnalysisViewModel avm = new AnalysisViewModel();
+            this.fileName = filename;
             if (avm.PreloadLcr(filename))
             {
                 this.analysisview.DataContext = avm;
@@ -83,7 +83,7 @@ namespace IrAnalysisTools
         /// <param name="e"></param>
         private void AnalysisWindow_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape && WindowState == WindowState.Maximized)
+            if (e.Key == Key.Escape && currentState == WindowState.Maximized)
             {
                 SetMin();
             }
@@ -156,6 +156,10 @@ namespace IrAnalysisTools
                         if (msgbox.ToSaveFirst)
                         {
                             avm.SaveLCR(analysisview.imageGrid, avm._fileName, false);
+                            if (!avm.Saved)
+                            {
+                                return;
+                            }
                         }
                         Close();
                         Messenger.Default.Send(true, MessengerTokens.OnMainWindowShow);

@@ -1036,7 +1036,7 @@ namespace IrAnalysisTools
                             }
                             catch (Exception )
                             {
-                                return;
+                                continue;
                             }
                             if (textArea != null)
                             {
@@ -1061,7 +1061,7 @@ namespace IrAnalysisTools
                             }
                             catch (Exception)
                             {
-                                return;
+                                continue;
                             }
                         }
                         // set these to -1,-1 to avoid Point is not a valid value for MaxTemp message
@@ -1499,8 +1499,10 @@ namespace IrAnalysisTools
 
             SetAGCInfo(WideTempAuto, WideUpperTemp, WideLowerTemp, true);
             SetColorPaleteIndex(PaletteIndex);
-            OnSaveCommandExecute(fileName, tip);
-            Saved = true;
+            if (OnSaveCommandExecute(fileName, tip))
+            {
+                Saved = true;
+            }
         }
 
         /// <summary>
@@ -1544,7 +1546,8 @@ namespace IrAnalysisTools
         /// </summary>
         /// <param name="filename"></param>
         /// <param name="tip"></param>
-        private void OnSaveCommandExecute(String filename,bool tip)
+        /// <returns>是否已写入文件</returns>
+        private Boolean OnSaveCommandExecute(String filename,bool tip)
         {
             try
             {
@@ -1555,11 +1558,13 @@ namespace IrAnalysisTools
                         OnSaved(ExtImageSource);
                     if (tip)
                         FlatMessageBox.Show(Application.Current.FindResource("SavePicDemo").ToString());
+                    return true;
                 }
             }
             catch (Exception)
             {
             }
+            return false;
         }
 
         public event Action<ImageSource> OnSaved;
@@ -2241,7 +2246,19 @@ namespace IrAnalysisTools
                         gy = new EllipseGeometry(new Rect(new Point(x1, y1), new Point(x2, y2)));
                         break;
                     case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
-
+                        if (areaInfo.XList.Count > 0)
+                        {
+                            Point[] ps = new Point[areaInfo.XList.Count];
+                            for (int n = 0; n < ps.Length; n++)
+                            {
+                                ps[n] = new Point(areaInfo.XList[n], areaInfo.YList[n]);
+                            }
+                            x1 = areaInfo.XList.Min();
+                            x2 = areaInfo.XList.Max();
+                            y1 = areaInfo.YList.Min();
+                            y2 = areaInfo.YList.Max();
+                            gy = new PathGeometry(new[] { new PathFigure(ps[0], new[] { new PolyLineSegment(ps, true) }, true) });
+                        }
                         break;
                 }
                 for (int j = (Int32)x1; j <= x2; j++)
@@ -2321,6 +2338,7 @@ namespace IrAnalysisTools
                 Single max = -300;
                 Single min = 1000;
                 Single average = 0;
+                Int32 count = 0;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < AreaPoints.Count; i++)
@@ -2331,6 +2349,10 @@ namespace IrAnalysisTools
                         continue;
                     }
                     yPts[i] = (UInt16)(AreaPoints[i].Y / accuracy);
+                    if (yPts[i] > (_rawHeight - 1))
+                    {
+                        continue;
+                    }
                     Int32 posIndex = (yPts[i] * _rawWidth + xPts[i]);
 
                     fTemp[i] = afTemp[posIndex];
@@ -2345,8 +2367,9 @@ namespace IrAnalysisTools
                         indexMin = i;
                     }
                     average += fTemp[i];
+                    count++;
                 }
-                average = average / fTemp.Length;
+                average = average / count;
                 areaInfo.MaxTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, max);
                 areaInfo.MinTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, min);
                 areaInfo.AvgTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, average);
@@ -2429,8 +2452,11 @@ namespace IrAnalysisTools
                 extTmpImgInfo.usWidth = _imgWidth;
                 extTmpImgInfo.usHeight = _imgHeight;
                 extTmpImgInfo.usStride = (UInt16)(_imgWidth * 3);
-                extTmpImgInfo.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(visBuf, 0);
-                if (IrAnalysisSDKHelper.IR_SDK_NewImage(_lffHandle, ref extTmpImgInfo) == 0)
+                GCHandle pin = GCHandle.Alloc(visBuf, GCHandleType.Pinned);
+                extTmpImgInfo.pucData = pin.AddrOfPinnedObject();
+                Int32 ret = IrAnalysisSDKHelper.IR_SDK_NewImage(_lffHandle, ref extTmpImgInfo);
+                pin.Free();
+                if (ret == 0)
                 {
                     return visBuf;
                 }
@@ -2468,8 +2494,8 @@ namespace IrAnalysisTools
             Trace.WriteLine("SDK_GetTemp:" + watch.ElapsedMilliseconds + "ms");
             if (r == 0)
             {
-                Single max = -20;
-                Single min = 200;
+                Single max = -300;
+                Single min = 1000;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < afTemp.Length; i++)
@@ -2573,6 +2599,7 @@ namespace IrAnalysisTools
                 Single max = -300;
                 Single min = 1000;
                 Single average = 0;
+                Int32 count = 0;
                 Int32 indexMax = -1;
                 Int32 indexMin = -1;
                 for (int i = 0; i < AreaPoints.Count; i++)
@@ -2583,6 +2610,10 @@ namespace IrAnalysisTools
                         continue;
                     }
                     yPts[i] = (UInt16)(AreaPoints[i].Y / accuracy);
+                    if (yPts[i] > (_rawHeight - 1))
+                    {
+                        continue;
+                    }
                     Int32 posIndex = (yPts[i] * _rawWidth + xPts[i]);
 
                     fTemp[i] = afTemp[posIndex];
@@ -2597,8 +2628,9 @@ namespace IrAnalysisTools
                         indexMin = i;
                     }
                     average += fTemp[i];
+                    count++;
                 }
-                average = average / fTemp.Length;
+                average = average / count;
                 areaInfo.MaxTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, max);
                 areaInfo.MinTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, min);
                 areaInfo.AvgTemp = UnitChangeTool(TemperatureUnit.Celsius, currentUnit, average);
@@ -2638,14 +2670,14 @@ namespace IrAnalysisTools
                 {
                     SDK_ENV_INFO EnvInfo = (SDK_ENV_INFO)Marshal.PtrToStructure(extTmpInfo.pvData, new SDK_ENV_INFO().GetType());
                     Emissivity = EnvInfo.fEmissivity;
-                    Distance = EnvInfo.fDistance;
+                    Distance = DUnitChangeTool(DistanceUnit.Metre, currentDUnit, EnvInfo.fDistance);
                     Humidity = EnvInfo.fHumidity;
-                    WinTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fWinTemp);
+                    WinTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fWinTemp);
                     WinTrans = EnvInfo.fWinTrans;
                     WinRefl = EnvInfo.fWinRefl;
-                    AtmTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fAtmTemp);
+                    AtmTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fAtmTemp);
                     AtmTrans = EnvInfo.fAtmTrans;
-                    BkgTemp = UnitChangeTool(TemperatureUnit.Kelvin, TemperatureUnit.Celsius, EnvInfo.fBkgTemp);
+                    BkgTemp = UnitChangeTool(TemperatureUnit.Kelvin, currentUnit, EnvInfo.fBkgTemp);
                 }
             }
         }
@@ -2975,7 +3007,7 @@ namespace IrAnalysisTools
                             {
                                 WriteableBitmap plate = new WriteableBitmap(TmpImgInfo.usWidth, TmpImgInfo.usHeight, 96, 96, PixelFormats.Bgr24, null);
                                 plate.Lock();
-                                plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), image, plate.BackBufferStride, 0);
+                                plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), image, plate.PixelWidth * 3, 0);
                                 plate.Unlock();
 
                                 return plate;
@@ -3009,6 +3041,7 @@ namespace IrAnalysisTools
 
             FormatConvertedBitmap source = null;
             IntPtr pucData = IntPtr.Zero;
+            GCHandle pin = default(GCHandle);
             try
             {
                 BitmapSource extSource = new BitmapImage(new Uri(@"Images\markT.png", UriKind.Relative));
@@ -3026,7 +3059,8 @@ namespace IrAnalysisTools
                 Int32 width = source.PixelWidth;
                 Byte[] visBuf = new Byte[width * height * 3];
                 source.CopyPixels(visBuf, width * 3, 0);
-                pucData = Marshal.UnsafeAddrOfPinnedArrayElement(visBuf, 0);
+                pin = GCHandle.Alloc(visBuf, GCHandleType.Pinned);
+                pucData = pin.AddrOfPinnedObject();
 
                 ExtImageSource = sourceFrmVisual;
                 this.OnPropertyChanged("ExtImageSource");
@@ -3052,6 +3086,7 @@ namespace IrAnalysisTools
             IntPtr ptrCmtStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
             Marshal.StructureToPtr(extTmpInfo, ptrCmtStr, false);
             Int32 nResult = IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
+            pin.Free();
             Boolean isOK = false;
             if (nResult == 0)
             {
@@ -3143,8 +3178,11 @@ namespace IrAnalysisTools
                 extTmpImgInfo.usWidth = (UInt16)(_rawWidth * (Int32)fac);
                 extTmpImgInfo.usHeight = (UInt16)(_rawHeight * (Int32)fac);
                 extTmpImgInfo.usStride = (UInt16)(_rawWidth * 3 * (Int32)fac);
-                extTmpImgInfo.pucData = Marshal.UnsafeAddrOfPinnedArrayElement(irBuffer, 0);
-                if (IrAnalysisSDKHelper.IR_SDK_GetIRImage(_lffHandle, ref extTmpImgInfo) == 0)
+                GCHandle pin = GCHandle.Alloc(irBuffer, GCHandleType.Pinned);
+                extTmpImgInfo.pucData = pin.AddrOfPinnedObject();
+                Int32 ret = IrAnalysisSDKHelper.IR_SDK_GetIRImage(_lffHandle, ref extTmpImgInfo);
+                pin.Free();
+                if (ret == 0)
                 {
                     _imgWidth = extTmpImgInfo.usWidth;
                     _imgHeight = extTmpImgInfo.usHeight;
@@ -3155,7 +3193,7 @@ namespace IrAnalysisTools
                         {
                             WriteableBitmap plate = new WriteableBitmap(_rawWidth * (Int32)fac, _rawHeight * (Int32)fac, 96, 96, PixelFormats.Bgr24, null);
                             plate.Lock();
-                            plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), irBuffer, plate.BackBufferStride, 0);
+                            plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), irBuffer, plate.PixelWidth * 3, 0);
                             plate.Unlock();
 
                             return plate;
@@ -3301,6 +3339,7 @@ namespace IrAnalysisTools
             SDK_MEASURE measure;
             measure = new SDK_MEASURE();
             measure.uiNum = (UInt32)AreaList.Count;
+            List<GCHandle> pins = new List<GCHandle>();
             if (AreaList.Count > 0)
             {
                 SDK_PSTOBJECT[] pPstObject = new SDK_PSTOBJECT[AreaList.Count];
@@ -3385,10 +3424,8 @@ namespace IrAnalysisTools
                                 }
                                 vs[count].x = (UInt16)area.XList[0];
                                 vs[count].y = (UInt16)area.YList[0];
-                                fixed (void* pv = vs)
-                                {
-                                    stockPoly.pData = new IntPtr(pv);
-                                }
+                                pins.Add(GCHandle.Alloc(vs, GCHandleType.Pinned));
+                                stockPoly.pData = pins[pins.Count - 1].AddrOfPinnedObject();
 
                                 Byte[] stockPolyByte = StructToBytes(stockPoly);
                                 Array.Copy(stockPolyByte, pPstObject[i].stockData.abData, stockPolyByte.Length);
@@ -3405,7 +3442,8 @@ namespace IrAnalysisTools
                     Byte[] buff = StructToBytes(pPstObject[i]);
                     Array.Copy(buff, 0, pstObject, i * pStructureSize, buff.Length);
                 }
-                measure.pstObject = Marshal.UnsafeAddrOfPinnedArrayElement(pstObject, 0);
+                pins.Add(GCHandle.Alloc(pstObject, GCHandleType.Pinned));
+                measure.pstObject = pins[pins.Count - 1].AddrOfPinnedObject();
             }
             else
             {
@@ -3424,6 +3462,7 @@ namespace IrAnalysisTools
             IntPtr ptrMeasureStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
             Marshal.StructureToPtr(extTmpInfo, ptrMeasureStr, false);
             IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
+            pins.ForEach(pin => pin.Free());
 
             Marshal.FreeHGlobal(ptrMeasure);
             Marshal.FreeHGlobal(ptrMeasureStr);
@@ -3603,7 +3642,7 @@ namespace IrAnalysisTools
                     }
                     else
                     {
-                        int factor = (int)Math.Round((double)640 / _imgWidth);
+                        int factor = (int)Math.Round((double)640 / _rawWidth);
                         MagnificalInfraredSource = null;
                         MagnificalInfraredSource = GetRawImage(factor);
                         FusionVMList[0].ZoomFactor = factor;
@@ -3719,8 +3758,8 @@ namespace IrAnalysisTools
                     {
                         GpsInfoVM.Longitude = null;
                     }
-                    GpsInfoVM.Altitude = GpsInfo.Altitude;
-                    if (GpsInfoVM.Altitude == -99999)
+                    GpsInfoVM.Altitude = DUnitChangeTool(DistanceUnit.Metre, currentDUnit, GpsInfo.Altitude);
+                    if (GpsInfo.Altitude == -99999)
                     {
                         GpsInfoVM.Altitude = null;
                     }
@@ -3844,7 +3883,7 @@ namespace IrAnalysisTools
                 {
                     WriteableBitmap plate = new WriteableBitmap(width, height, 96, 96, PixelFormats.Rgb24, null);
                     plate.Lock();
-                    plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), buf, plate.BackBufferStride, 0);
+                    plate.WritePixels(new Int32Rect(0, 0, plate.PixelWidth, plate.PixelHeight), buf, plate.PixelWidth * 3, 0);
                     plate.Unlock();
 
                     return plate;
@@ -4038,7 +4077,7 @@ namespace IrAnalysisTools
             {
                 case '∈':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
-                            , AlertVMList[0].AlertColor + AlertVMList[0].AlertColor2,Colors.Transparent);
+                            , AlertVMList[0].AlertColor,Colors.Transparent);
                     break;
                 case '>':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].MaxValue)
@@ -4866,7 +4905,7 @@ namespace IrAnalysisTools
                     // 可见光
                     WriteableBitmap platevis = new WriteableBitmap((Int32)_imgWidth, (Int32)_imgHeight, 96, 96, PixelFormats.Bgr24, null);
                     platevis.Lock();
-                    platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.BackBufferStride, 0);
+                    platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.PixelWidth * 3, 0);
                     platevis.Unlock();
 
                     return platevis;
