@@ -3538,6 +3538,7 @@ namespace IrAnalysisTools
                 {
                     var ms = new MemoryStream();
                     Thumbnail.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    ms.Position = 0;
                     ExtImageSource = BitmapFrame.Create(ms);
                 }
             }
