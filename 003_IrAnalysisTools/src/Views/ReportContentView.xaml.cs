@@ -1312,12 +1312,11 @@ namespace IrAnalysisTools.Views
                     try
                     {
                         Refresh(rPages);
-                        SetTipVisible(0, "SaveReport", false);
                     }
                     catch(Exception)
                     {
-                        SetTipVisible(0, "SaveReport", false);//文件已保存，只是页面重建失败
                     }
+                    SetTipVisible(0, "SaveReport", false);//文件已保存，页面重建失败也关掉提示
 
                     Messenger.Default.Send<object>(path, MessengerTokens.OnReportSaved);
                 }));
