@@ -25,16 +25,15 @@ namespace DoubleThumbSlider
         #region MyRegion
         public double SliderWidth
         {
-            get { return (double)this.GetValue(DoubleSliderControl.SilderWidthProperty); }
-            set { this.SetValue(DoubleSliderControl.SilderWidthProperty, value); }
+            get { return (double)this.GetValue(DoubleSliderControl.SliderWidthProperty); }
+            set { this.SetValue(DoubleSliderControl.SliderWidthProperty, value); }
         }
-        public static readonly DependencyProperty SilderWidthProperty =
+        public static readonly DependencyProperty SliderWidthProperty =
             DependencyProperty.Register("SliderWidth", typeof(double), typeof(DoubleSliderControl),
             new PropertyMetadata(new PropertyChangedCallback(OnSliderWidthPropertyChangedCallback)));
 
         private static void OnSliderWidthPropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            double sliderWidth = Convert.ToDouble(e.NewValue);
         }
         #endregion
 
@@ -303,7 +302,6 @@ namespace DoubleThumbSlider
 
         private static void OnIntervalValuePropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            double startValueChanged = Convert.ToDouble(e.NewValue);
         }
         #endregion
 
