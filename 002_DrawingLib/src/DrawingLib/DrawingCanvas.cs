@@ -10,7 +10,7 @@ namespace DrawingLib
 {
     public class DrawingCanvas : Canvas
     {
-        private bool dmu = false;
+        private bool isDrawing = false;
         private Point startPoint;
         private Point movePoint;
         private InformationBase infoRect;
@@ -151,7 +151,7 @@ namespace DrawingLib
             }
             else  if (e.ClickCount < 2)
             {
-                dmu = true;
+                isDrawing = true;
                 startPoint = e.GetPosition(sender as Canvas);
                 if (DrawingGraphicType == GrapicsTypes.ARROW)
                 {
@@ -184,7 +184,7 @@ namespace DrawingLib
                 }
                 else
                 {
-                    dmu = false;
+                    isDrawing = false;
                     return;
                 }
                 AddRect(infoRect);
@@ -209,7 +209,7 @@ namespace DrawingLib
                 return;
             }
           
-            else if (dmu)
+            else if (isDrawing)
             {
                 movePoint = e.GetPosition(sender as Canvas);
                 if (DrawingGraphicType == GrapicsTypes.ARROW)
@@ -279,7 +279,7 @@ namespace DrawingLib
 
                 return;
             }
-            if (dmu)
+            if (isDrawing)
             {
                 if (DrawingGraphicType == GrapicsTypes.ARROW)
                 {
@@ -303,7 +303,7 @@ namespace DrawingLib
                 {
                     this.IsDrawable = false;
                 }
-                dmu = false;
+                isDrawing = false;
             }
         }
 
