@@ -294,7 +294,6 @@ namespace DrawingLib
                         Canvas.SetLeft(infoRect, this.ActualWidth - infoRect.Width);
                     if (Canvas.GetTop(infoRect) + infoRect.Height > this.ActualHeight)
                         Canvas.SetTop(infoRect, this.ActualHeight - infoRect.Height);
-                    Rect temp = new Rect(Canvas.GetLeft(infoRect), Canvas.GetTop(infoRect), infoRect.Width, infoRect.Height);
                     infoRect.RefreshChrome();
                     DrawUp(infoRect);
 
@@ -407,7 +406,6 @@ namespace DrawingLib
         }
         private void Rect_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            int tempClick = e.ClickCount; 
         }
         public void AddRect(InformationBase rect, bool stand) 
         {
