@@ -256,7 +256,7 @@ namespace DrawingLib
                             if (selectGeo.FillContainsWithDetail(tempGeo) != IntersectionDetail.Empty)
                             {
                                 ((InformationArrow)item).IsSelected = true;
-                                selectItems.Add((InformationArrow)item);
+                                selectItems.Add(item);
                             }
                         }
                         else if (item is InformationBase)
@@ -266,7 +266,7 @@ namespace DrawingLib
                             if (selectGeo.FillContainsWithDetail(tempGeo) != IntersectionDetail.Empty)
                             {
                                 ((InformationBase)item).IsSelected = true;
-                                selectItems.Add((InformationBase)item);
+                                selectItems.Add(item);
                             }
                         }
                         

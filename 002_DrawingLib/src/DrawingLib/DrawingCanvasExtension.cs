@@ -50,7 +50,7 @@ namespace DrawingLib
                     {
                         if ((canvas.Children[i] as InformationBase).IsSelected || (!filter))
                         {
-							canvas.DeleteRect((InformationBase)canvas.Children[i]);
+							canvas.DeleteRect(canvas.Children[i]);
 							canvas.Children.Remove((InformationBase)canvas.Children[i]);
                         }
                     }
@@ -83,7 +83,7 @@ namespace DrawingLib
                         InformationBase temp = canvas.Children[i] as InformationBase;
                         if (temp.IsSelected)
                         {
-                            canvas.Children.Remove((InformationBase)canvas.Children[i]);
+                            canvas.Children.Remove(canvas.Children[i]);
                             canvas.Children.Add(temp);
                         }
                     }
