@@ -101,11 +101,9 @@ namespace DrawingLib
 
         private void ReRenderText(string text, Size size)
         {
-            string str = text;
-
             if (TextAreaBox != null)
             {
-                TextAreaBox.Text = str;
+                TextAreaBox.Text = text;
             }
         }
     }
