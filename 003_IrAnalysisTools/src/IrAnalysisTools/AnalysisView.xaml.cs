@@ -558,7 +558,7 @@ namespace IrAnalysisTools
             {
                 while (values.Count > 0)
                 {
-                    var para = values.Dequeue();
+                    values.Dequeue();
                 }
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
@@ -580,7 +580,7 @@ namespace IrAnalysisTools
             {
                 while (values.Count > 0)
                 {
-                    var para = values.Dequeue();
+                    values.Dequeue();
                 }
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
