@@ -64,7 +64,7 @@ namespace IrAnalysisTools
         #region 区域属性错误修复
         private struct tWide
         {
-            public bool can;
+            public bool auto;
             public double min;
             public double max;
         }
@@ -491,12 +491,12 @@ namespace IrAnalysisTools
 
                 var temp = values.Dequeue();
 
-                Trace.WriteLine(temp.can + "--" + temp.min + "--" + temp.max);
+                Trace.WriteLine(temp.auto + "--" + temp.min + "--" + temp.max);
 
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
                 {
-                    viewModel.SetTempuratureWideRange(temp.can, temp.min, temp.max);
+                    viewModel.SetTempuratureWideRange(temp.auto, temp.min, temp.max);
                 }
             }
             else
@@ -543,7 +543,7 @@ namespace IrAnalysisTools
                 {
                     StartTimer();
                     tWide tempinfo;
-                    tempinfo.can = false;
+                    tempinfo.auto = false;
                     tempinfo.min = double.Parse(lowerText.Text);
                     tempinfo.max = double.Parse(upperText.Text);
                     values.Enqueue(tempinfo);
@@ -637,7 +637,7 @@ namespace IrAnalysisTools
                 {
                     StartTimer();
                     tWide tempinfo;
-                    tempinfo.can = false;
+                    tempinfo.auto = false;
                     tempinfo.min = double.Parse(lowerText.Text);
                     tempinfo.max = double.Parse(upperText.Text);
 
