@@ -1033,7 +1033,7 @@ namespace IrAnalysisTools
             zoompopup.IsOpen = true;
             zoom.IsChecked = true;
         }
-        private void Rectangle_MouseLeave(object sender, MouseEventArgs e)
+        private void Rectangle_MouseEnter(object sender, MouseEventArgs e)
         {
             zoompopup.IsOpen = false;
             zoom.IsChecked = false;
