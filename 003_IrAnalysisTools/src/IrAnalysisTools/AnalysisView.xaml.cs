@@ -1111,11 +1111,11 @@ namespace IrAnalysisTools
                 // 将 Lcr  alm数据文件写入分析图片对应的目录中
                 viewModel.SaveLCR(imageGrid, viewModel._fileName, false);
 
-                ReportViewModel vm2 = new ReportViewModel();
-                vm2.ReportFilePath = System.IO.Path.ChangeExtension(viewModel._fileName, ".lrp");
+                ReportViewModel reportViewModel = new ReportViewModel();
+                reportViewModel.ReportFilePath = System.IO.Path.ChangeExtension(viewModel._fileName, ".lrp");
                 messenger.Messenger.Default.Send<object>("", MessengerTokens.OnAnalysisWindowCollapased);
                 ReportWindow win = new ReportWindow(false);
-                win.Show(vm2, viewModel);
+                win.Show(reportViewModel, viewModel);
             }
         }
     }
