@@ -42,8 +42,8 @@ namespace IrAnalysisTools.Controls
                             if (tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 2] == 0x04 && tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 3] == 0x00 && tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 4] == 0x01 && tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 5] == 0x00 && tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 6] == 0x00 && tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 7] == 0x00)
                             {
                                         
-                                int ntagType = (int)(tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 1]);
-                                byte ntagID = (byte)(tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 0]);
+                                int ntagType = tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 1];
+                                byte ntagID = tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 0];
                                 int ntagValue = (tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 11] << 24) + (tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 10] << 16) + (tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 9] << 8) + (tempfile[ifdoffsetlocation + 0 + 2 + 12 * i + 8]);
 
                                 if (ntagID == 0x00 && ntagType == 1)//width
@@ -82,7 +82,7 @@ namespace IrAnalysisTools.Controls
                                 DataRow dr = dt.NewRow();
                                 for (int j = 0; j < this.width; j++)
                                 {
-                                    dr[j] = tagTemp[(int)i * (int)this.width + (int)j].ToString("0.00");
+                                    dr[j] = tagTemp[i * this.width + j].ToString("0.00");
                                 }
                                 dt.Rows.Add(dr);
                             }
