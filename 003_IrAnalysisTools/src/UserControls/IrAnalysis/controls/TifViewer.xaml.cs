@@ -86,9 +86,9 @@ namespace IrAnalysisTools.Controls
                                 }
                                 dt.Rows.Add(dr);
                             }
-                            sv2.ItemsSource=dt.DefaultView;
-                            sv2.LoadingRow -= Sv2_LoadingRow;
-                            sv2.LoadingRow += Sv2_LoadingRow;
+                            dataGrid.ItemsSource=dt.DefaultView;
+                            dataGrid.LoadingRow -= DataGrid_LoadingRow;
+                            dataGrid.LoadingRow += DataGrid_LoadingRow;
 
                             //transfrom
                             var bArr = temp2Gray(tagTemp, this.width, this.height);
@@ -116,7 +116,7 @@ namespace IrAnalysisTools.Controls
             }
         }
 
-        private void Sv2_LoadingRow(object sender, DataGridRowEventArgs e)
+        private void DataGrid_LoadingRow(object sender, DataGridRowEventArgs e)
         {
             e.Row.Header = e.Row.GetIndex();
         }
@@ -126,13 +126,13 @@ namespace IrAnalysisTools.Controls
             var btnSender= e.OriginalSource as Button;
             if (btnSender.Tag.ToString() == "img")
             {
-                sv1.Visibility= Visibility.Visible;
-                sv2.Visibility = Visibility.Collapsed;
+                imageScroll.Visibility= Visibility.Visible;
+                dataGrid.Visibility = Visibility.Collapsed;
             }
             else if (btnSender.Tag.ToString() == "dat")
             {
-                sv1.Visibility = Visibility.Collapsed;
-                sv2.Visibility = Visibility.Visible;
+                imageScroll.Visibility = Visibility.Collapsed;
+                dataGrid.Visibility = Visibility.Visible;
             }
             else if (btnSender.Tag.ToString() == "ext")
             {
