@@ -64,7 +64,7 @@ namespace IrAnalysisTools
         #region 区域属性错误修复
         private struct tWide
         {
-            public bool can;
+            public bool auto;
             public double min;
             public double max;
         }
@@ -491,12 +491,12 @@ namespace IrAnalysisTools
 
                 var temp = values.Dequeue();
 
-                Trace.WriteLine(temp.can + "--" + temp.min + "--" + temp.max);
+                Trace.WriteLine(temp.auto + "--" + temp.min + "--" + temp.max);
 
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
                 {
-                    viewModel.SetTempuratureWideRange(temp.can, temp.min, temp.max);
+                    viewModel.SetTempuratureWideRange(temp.auto, temp.min, temp.max);
                 }
             }
             else
@@ -543,7 +543,7 @@ namespace IrAnalysisTools
                 {
                     StartTimer();
                     tWide tempinfo;
-                    tempinfo.can = false;
+                    tempinfo.auto = false;
                     tempinfo.min = double.Parse(lowerText.Text);
                     tempinfo.max = double.Parse(upperText.Text);
                     values.Enqueue(tempinfo);
@@ -558,7 +558,7 @@ namespace IrAnalysisTools
             {
                 while (values.Count > 0)
                 {
-                    var para = values.Dequeue();
+                    values.Dequeue();
                 }
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
@@ -580,7 +580,7 @@ namespace IrAnalysisTools
             {
                 while (values.Count > 0)
                 {
-                    var para = values.Dequeue();
+                    values.Dequeue();
                 }
                 AnalysisViewModel viewModel = this.DataContext as AnalysisViewModel;
                 if (viewModel != null)
@@ -637,7 +637,7 @@ namespace IrAnalysisTools
                 {
                     StartTimer();
                     tWide tempinfo;
-                    tempinfo.can = false;
+                    tempinfo.auto = false;
                     tempinfo.min = double.Parse(lowerText.Text);
                     tempinfo.max = double.Parse(upperText.Text);
 
@@ -1033,7 +1033,7 @@ namespace IrAnalysisTools
             zoompopup.IsOpen = true;
             zoom.IsChecked = true;
         }
-        private void Rectangle_MouseLeave(object sender, MouseEventArgs e)
+        private void Rectangle_MouseEnter(object sender, MouseEventArgs e)
         {
             zoompopup.IsOpen = false;
             zoom.IsChecked = false;
@@ -1111,11 +1111,11 @@ namespace IrAnalysisTools
                 // 将 Lcr  alm数据文件写入分析图片对应的目录中
                 viewModel.SaveLCR(imageGrid, viewModel._fileName, false);
 
-                ReportViewModel vm2 = new ReportViewModel();
-                vm2.ReportFilePath = System.IO.Path.ChangeExtension(viewModel._fileName, ".lrp");
+                ReportViewModel reportViewModel = new ReportViewModel();
+                reportViewModel.ReportFilePath = System.IO.Path.ChangeExtension(viewModel._fileName, ".lrp");
                 messenger.Messenger.Default.Send<object>("", MessengerTokens.OnAnalysisWindowCollapased);
                 ReportWindow win = new ReportWindow(false);
-                win.Show(vm2, viewModel);
+                win.Show(reportViewModel, viewModel);
             }
         }
     }
