@@ -489,16 +489,16 @@ namespace IrAnalysisTools.Views
                 analysis.DUnitChanged(AnalysisViewModel.DistanceUnit.Metre, dUnit);
                 analysis.UnitChanged(AnalysisViewModel.TemperatureUnit.Celsius, tUnit);
 
-                var hdBmp = analysis.GetExtImage();
-                var irBmp = analysis.GetVisibleImage();
+                var irBmp = analysis.GetExtImage();
+                var hdBmp = analysis.GetVisibleImage();
 
                 if(changeT)
                 {
-                    if(hdBmp != null && irBmp != null)
+                    if(irBmp != null && hdBmp != null)
                     {
                         rpe.CurrentPage._type = TemplateType.C;
                     }
-                    else if(hdBmp != null)
+                    else if(irBmp != null)
                     {
                         rpe.CurrentPage._type = TemplateType.B;
                     }
@@ -519,7 +519,7 @@ namespace IrAnalysisTools.Views
                     if(rpe.CurrentPage._type == TemplateType.B)
                     {
                         var position = new Rect(20, 20, 710, 502.5);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(20, 540, 130, 110);
                         AddPm(analysis, position);
@@ -530,10 +530,10 @@ namespace IrAnalysisTools.Views
                     else if(rpe.CurrentPage._type == TemplateType.C)
                     {
                         var position = new Rect(20, 20, 560, 390);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(20, 430, 520, 390);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(600, 20, 130, 110);
                         AddPm(analysis, position);
@@ -544,10 +544,10 @@ namespace IrAnalysisTools.Views
                     else if(rpe.CurrentPage._type == TemplateType.D)
                     {
                         var position = new Rect(20, 20, 365, 243.75);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(395, 20, 325, 243.75);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(20, 300, 130, 110);
                         AddPm(analysis, position);
@@ -560,10 +560,10 @@ namespace IrAnalysisTools.Views
                         double left = rpe.CurrentPage.Left;
                         double top = rpe.CurrentPage.Top;
                         var position = new Rect(left + 20, top + 20, 560, 390);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(left + 20, top + 430, 520, 390);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(left + 600, top + 20, 130, 110);
                         AddPm(analysis, position);
@@ -610,14 +610,14 @@ namespace IrAnalysisTools.Views
                     rpe.CurrentPage.drawingCanvas.Children.Clear();
                 }
 
-                var hdBmp = analysis.GetExtImage();
-                var irBmp = analysis.GetVisibleImage();
+                var irBmp = analysis.GetExtImage();
+                var hdBmp = analysis.GetVisibleImage();
 
-                if(hdBmp != null && irBmp != null)
+                if(irBmp != null && hdBmp != null)
                 {
                     rpe.CurrentPage._type = TemplateType.C;
                 }
-                else if(hdBmp != null)
+                else if(irBmp != null)
                 {
                     rpe.CurrentPage._type = TemplateType.B;
                 }
@@ -630,7 +630,7 @@ namespace IrAnalysisTools.Views
                 if(rpe.CurrentPage._type == TemplateType.B)
                 {
                     var position = new Rect(20, 20, 710, 502.5);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(20, 540, 130, 110);
                     AddPm(analysis, position);
@@ -641,10 +641,10 @@ namespace IrAnalysisTools.Views
                 else if(rpe.CurrentPage._type == TemplateType.C)
                 {
                     var position = new Rect(20, 20, 560, 390);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(20, 430, 520, 390);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(600, 20, 130, 110);
                     AddPm(analysis, position);
@@ -655,10 +655,10 @@ namespace IrAnalysisTools.Views
                 else if(rpe.CurrentPage._type == TemplateType.D)
                 {
                     var position = new Rect(20, 20, 365, 243.75);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(395, 20, 325, 243.75);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(20, 300, 130, 110);
                     AddPm(analysis, position);
@@ -671,10 +671,10 @@ namespace IrAnalysisTools.Views
                     double left = rpe.CurrentPage.Left;
                     double top = rpe.CurrentPage.Top;
                     var position = new Rect(left + 20, top + 20, 560, 390);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(left + 20, top + 430, 520, 390);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(left + 600, top + 20, 130, 110);
                     AddPm(analysis, position);
