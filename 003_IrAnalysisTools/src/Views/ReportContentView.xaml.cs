@@ -109,12 +109,12 @@ namespace IrAnalysisTools.Views
 
         private void SetArrowColorIndex(InformationArrow arrow)
         {
-            if(bo == false)
+            if(arrowComboIdle == false)
             {
                 return;
             }
 
-            bo = false;
+            arrowComboIdle = false;
             var stroke = (arrow.Stroke as SolidColorBrush).Color;
             if(stroke == Colors.Red)
             {
@@ -150,24 +150,24 @@ namespace IrAnalysisTools.Views
             }
 
             arrowCombo.Tag = arrow;
-            bo = true;
+            arrowComboIdle = true;
         }
 
-        bool bo = true;
+        bool arrowComboIdle = true;
         private void arrowCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if(bo == false)
+            if(arrowComboIdle == false)
             {
                 return;
             }
 
-            bo = false;
+            arrowComboIdle = false;
             if(arrowCombo.Tag is InformationArrow)
             {
                 (arrowCombo.Tag as InformationArrow).Stroke = (arrowCombo.SelectedItem as Border).Background;
                 Saved = false;
             }
-            bo = true;
+            arrowComboIdle = true;
         }
 
         private void SaveAs_Click(object sender, RoutedEventArgs e)
