@@ -37,10 +37,10 @@ namespace IrAnalysisTools.Views
         public bool Saved { get; set; }
         DateTime mStartHoverTime = DateTime.MinValue;
         private AdornerLayer mAdornerLayer;
-        private DragDropAdorner adornerx;
+        private DragDropAdorner dragAdorner;
         private double currentWidth;
 
-        private AdornerLayer mAdornerLayer2;
+        private AdornerLayer mDropAdornerLayer;
         private DropAdorner adorner;
         private bool CanAdorner;
 
@@ -1095,11 +1095,11 @@ namespace IrAnalysisTools.Views
                 return;
             }
 
-            adornerx = new DragDropAdorner(treeViewItem);
+            dragAdorner = new DragDropAdorner(treeViewItem);
             mAdornerLayer = AdornerLayer.GetAdornerLayer(gridLst);
             if(mAdornerLayer != null)
             {
-                mAdornerLayer.Add(adornerx);
+                mAdornerLayer.Add(dragAdorner);
                 DataObject dragData = new DataObject(treeViewItem.Content as PDFItemViewModel);
                 DragDrop.DoDragDrop(pdfs, dragData, DragDropEffects.Copy);
 
@@ -1107,7 +1107,7 @@ namespace IrAnalysisTools.Views
 
                 if(mAdornerLayer != null)
                 {
-                    mAdornerLayer.Remove(adornerx);
+                    mAdornerLayer.Remove(dragAdorner);
                     mAdornerLayer = null;
                 }
             }
@@ -1158,7 +1158,7 @@ namespace IrAnalysisTools.Views
 
                     if(mAdornerLayer != null)
                     {
-                        mAdornerLayer.Remove(adornerx);
+                        mAdornerLayer.Remove(dragAdorner);
                         mAdornerLayer = null;
                     }
                 }
@@ -1558,20 +1558,20 @@ namespace IrAnalysisTools.Views
             var grdItem = sender as Grid;
             var grid = grdItem;
             adorner = new DropAdorner(grdItem);
-            mAdornerLayer2 = AdornerLayer.GetAdornerLayer(grid);
-            mAdornerLayer2.Add(adorner);
+            mDropAdornerLayer = AdornerLayer.GetAdornerLayer(grid);
+            mDropAdornerLayer.Add(adorner);
         }
 
         private void pdfs_DragLeave(object sender, DragEventArgs e)
         {
-            mAdornerLayer2?.Remove(adorner);
-            mAdornerLayer2 = null;
+            mDropAdornerLayer?.Remove(adorner);
+            mDropAdornerLayer = null;
         }
 
         private void grdItem_Drop(object sender, DragEventArgs e)
         {
-            mAdornerLayer2?.Remove(adorner);
-            mAdornerLayer2 = null;
+            mDropAdornerLayer?.Remove(adorner);
+            mDropAdornerLayer = null;
         }
 
         private void iconChk_Checked(object sender, RoutedEventArgs e)
