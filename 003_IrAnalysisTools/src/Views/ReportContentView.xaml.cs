@@ -1085,22 +1085,22 @@ namespace IrAnalysisTools.Views
             {
                 return;
             }
-            ListBoxItem treeViewItem =
+            ListBoxItem listBoxItem =
                   Utility.FindVisualParent<ListBoxItem>(result.VisualHit);
 
-            if(treeViewItem == null
-                  || treeViewItem.Content != pdfs.SelectedItem
+            if(listBoxItem == null
+                  || listBoxItem.Content != pdfs.SelectedItem
                   || !(pdfs.SelectedItem is PDFItemViewModel))
             {
                 return;
             }
 
-            dragAdorner = new DragDropAdorner(treeViewItem);
+            dragAdorner = new DragDropAdorner(listBoxItem);
             mAdornerLayer = AdornerLayer.GetAdornerLayer(gridLst);
             if(mAdornerLayer != null)
             {
                 mAdornerLayer.Add(dragAdorner);
-                DataObject dragData = new DataObject(treeViewItem.Content as PDFItemViewModel);
+                DataObject dragData = new DataObject(listBoxItem.Content as PDFItemViewModel);
                 DragDrop.DoDragDrop(pdfs, dragData, DragDropEffects.Copy);
 
                 mStartHoverTime = DateTime.MinValue;
@@ -1143,11 +1143,11 @@ namespace IrAnalysisTools.Views
             {
                 var sourceItem = pdfs.SelectedItem as PDFItemViewModel;
 
-                ListBoxItem treeViewItem =
+                ListBoxItem listBoxItem =
                       Utility.FindVisualParent<ListBoxItem>(result.VisualHit);
-                if(treeViewItem != null)
+                if(listBoxItem != null)
                 {
-                    var targitItem = treeViewItem.Content as PDFItemViewModel;
+                    var targitItem = listBoxItem.Content as PDFItemViewModel;
 
                     int targetIndex = reportVM.PdfCollection.IndexOf(targitItem);
                     reportVM.PdfCollection.Remove(sourceItem);
