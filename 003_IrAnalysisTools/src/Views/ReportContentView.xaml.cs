@@ -360,14 +360,14 @@ namespace IrAnalysisTools.Views
 
         private void DoTempClear()
         {
-            var ss = AppDomain.CurrentDomain.BaseDirectory + "temp";
-            if(!Directory.Exists(ss))
+            var path = AppDomain.CurrentDomain.BaseDirectory + "temp";
+            if(!Directory.Exists(path))
             {
-                Directory.CreateDirectory(ss);
+                Directory.CreateDirectory(path);
             }
             else
             {
-                DirectoryInfo dyInfo = new DirectoryInfo(ss);
+                DirectoryInfo dyInfo = new DirectoryInfo(path);
                 foreach(FileInfo feInfo in dyInfo.GetFiles())
                 {
                     feInfo.Delete();
@@ -398,9 +398,9 @@ namespace IrAnalysisTools.Views
                     var fileName = path + "\\" + imageName;
                     if(!File.Exists(fileName))
                     {
-                        FileStream sw = new FileStream(fileName, FileMode.Create);
-                        sw.Write(bytes, 0, bytes.Length);
-                        sw.Close();
+                        FileStream fs = new FileStream(fileName, FileMode.Create);
+                        fs.Write(bytes, 0, bytes.Length);
+                        fs.Close();
                     }
 
                     var jpgFilePart = (JpgFilePart)tile.ImageRelativeData[1];
@@ -739,10 +739,10 @@ namespace IrAnalysisTools.Views
                 FormattedText formatModel = new FormattedText(analysis.CameraInfo.CameraModel, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
                 string Name = analysis.PicInfo.PictureName;
-                double numna = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
-                if(Name.Length > numna)
+                double maxNameLength = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
+                if(Name.Length > maxNameLength)
                 {
-                    Name = Name.Substring(0, (int)numna - 2) + "...";
+                    Name = Name.Substring(0, (int)maxNameLength - 2) + "...";
                 }
                 FormattedText formatName = new FormattedText(Name, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
@@ -923,10 +923,10 @@ namespace IrAnalysisTools.Views
                 FormattedText formatModel = new FormattedText(analysis.CameraInfo.CameraModel, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
                 string Name = analysis.PicInfo.PictureName;
-                double numna = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
-                if(Name.Length > numna)
+                double maxNameLength = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
+                if(Name.Length > maxNameLength)
                 {
-                    Name = Name.Substring(0, (int)numna - 2) + "...";
+                    Name = Name.Substring(0, (int)maxNameLength - 2) + "...";
                 }
                 FormattedText formatName = new FormattedText(Name, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
@@ -1222,10 +1222,10 @@ namespace IrAnalysisTools.Views
 
             try
             {
-                var arr = e.Data.GetData(typeof(ReportItemViewModel)) as ReportItemViewModel;
-                if(arr != null)
+                var reportItem = e.Data.GetData(typeof(ReportItemViewModel)) as ReportItemViewModel;
+                if(reportItem != null)
                 {
-                    AddAnalysis(arr.FilePath, false);
+                    AddAnalysis(reportItem.FilePath, false);
                 }
             }
             catch { }
@@ -1394,13 +1394,13 @@ namespace IrAnalysisTools.Views
                 var file = dialog.FileName;
                 var bts = File.ReadAllBytes(file);
 
-                var aa = Path.GetExtension(file);
+                var extension = Path.GetExtension(file);
                 var iconType = IconType.Ico;
-                if(aa.ToUpper() == ".JPG" || aa.ToUpper() == ".JPEG")
+                if(extension.ToUpper() == ".JPG" || extension.ToUpper() == ".JPEG")
                 {
                     iconType = IconType.Jpg;
                 }
-                else if(aa.ToUpper() == ".PNG")
+                else if(extension.ToUpper() == ".PNG")
                 {
                     iconType = IconType.Png;
                 }
