@@ -182,7 +182,7 @@ namespace IrAnalysisTools.Views
 
         private void loadClick(object sender, RoutedEventArgs e)
         {
-            bool? openFileDlg = new OpenFileDialog
+            new OpenFileDialog
             {
                 Filter = "lrp|*.lrp"
             }.ShowDialog();
@@ -993,8 +993,7 @@ namespace IrAnalysisTools.Views
                 FileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-ffff")
             };
 
-            bool? openFileDlg = dlg.ShowDialog();
-            if(openFileDlg == true)
+            if(dlg.ShowDialog() == true)
             {
                 PdfDocument document = new PdfDocument();
 
@@ -1123,7 +1122,6 @@ namespace IrAnalysisTools.Views
 
         private void pdfs_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var idx = (sender as ListBox).SelectedIndex;
             if(e.ClickCount == 4)
             {
                 e.Handled = true;
@@ -1245,9 +1243,7 @@ namespace IrAnalysisTools.Views
                 FileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ffff"),
                 Filter = "lrp|*.lrp"
             };
-            bool? openFileDlg = dlg.ShowDialog();
-
-            if(openFileDlg == true)
+            if(dlg.ShowDialog() == true)
             {
                 var _path = Path.GetDirectoryName(dlg.FileName);
                 var _fileName = Path.GetFileNameWithoutExtension(dlg.FileName);
@@ -1340,7 +1336,7 @@ namespace IrAnalysisTools.Views
             }
 
             const double dpi = 96d;
-            RenderTargetBitmap rtb = new RenderTargetBitmap((int)(width = (int)bounds.Width), (int)(height = (int)bounds.Height), dpi, dpi, PixelFormats.Pbgra32);
+            RenderTargetBitmap rtb = new RenderTargetBitmap(width = (int)bounds.Width, height = (int)bounds.Height, dpi, dpi, PixelFormats.Pbgra32);
             DrawingVisual dv = new DrawingVisual();
             using(DrawingContext ctx = dv.RenderOpen())
             {
@@ -1556,9 +1552,8 @@ namespace IrAnalysisTools.Views
         private void pdfs_DragEnter(object sender, DragEventArgs e)
         {
             var grdItem = sender as Grid;
-            var grid = grdItem;
             adorner = new DropAdorner(grdItem);
-            mDropAdornerLayer = AdornerLayer.GetAdornerLayer(grid);
+            mDropAdornerLayer = AdornerLayer.GetAdornerLayer(grdItem);
             mDropAdornerLayer.Add(adorner);
         }
 
