@@ -113,8 +113,8 @@ namespace IrAnalysisTools
 
             this.pointer.IsChecked = true;
             this.arrow.IsChecked = false;
-            this.pictureBox2.IsChecked = false;
-            this.textArea2.IsChecked = false;
+            this.pictureBox.IsChecked = false;
+            this.textArea.IsChecked = false;
             this.content.IsChecked = false;
         }
 
@@ -125,7 +125,7 @@ namespace IrAnalysisTools
             CurrentPage.SetDraw(true, GrapicsTypes.Arrow);
         }
 
-        private void pictureBox2_Click(object sender, RoutedEventArgs e)
+        private void pictureBox_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentPage == null)
                 return;
@@ -133,7 +133,7 @@ namespace IrAnalysisTools
 
         }
 
-        private void textArea2_Click(object sender, RoutedEventArgs e)
+        private void textArea_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentPage == null)
                 return;
