@@ -206,15 +206,13 @@ namespace IrAnalysisTools
 
                 if (CurrentPage.DrawingCanvasMenu == null)
                 {
-                    var a = (ContextMenu)this.FindResource("canvasMenu");
-                    CurrentPage.DrawingCanvasMenu = a;
+                    CurrentPage.DrawingCanvasMenu = (ContextMenu)this.FindResource("canvasMenu");
                      
                 }
 
                 if(CurrentPage.InformationMenu == null)
                 {
-                    var i = (ContextMenu)this.FindResource("informationMenu");
-                    CurrentPage.InformationMenu = i;
+                    CurrentPage.InformationMenu = (ContextMenu)this.FindResource("informationMenu");
                 }
 
             
@@ -273,11 +271,11 @@ namespace IrAnalysisTools
             else
             {
                 var height = this.page.ActualHeight;
-                var height1 = this.box.ActualHeight;
+                var boxHeight = this.box.ActualHeight;
                 
                 var scale = new ScaleTransform();
-                scale.ScaleX = height1 / height;
-                scale.ScaleY = height1 / height;
+                scale.ScaleX = boxHeight / height;
+                scale.ScaleY = boxHeight / height;
                 this.page.LayoutTransform = scale;
             }
 
