@@ -113,8 +113,8 @@ namespace IrAnalysisTools
 
             this.pointer.IsChecked = true;
             this.arrow.IsChecked = false;
-            this.pictureBox2.IsChecked = false;
-            this.textArea2.IsChecked = false;
+            this.pictureBox.IsChecked = false;
+            this.textArea.IsChecked = false;
             this.content.IsChecked = false;
         }
 
@@ -125,7 +125,7 @@ namespace IrAnalysisTools
             CurrentPage.SetDraw(true, GrapicsTypes.Arrow);
         }
 
-        private void pictureBox2_Click(object sender, RoutedEventArgs e)
+        private void pictureBox_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentPage == null)
                 return;
@@ -133,7 +133,7 @@ namespace IrAnalysisTools
 
         }
 
-        private void textArea2_Click(object sender, RoutedEventArgs e)
+        private void textArea_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentPage == null)
                 return;
@@ -206,15 +206,13 @@ namespace IrAnalysisTools
 
                 if (CurrentPage.DrawingCanvasMenu == null)
                 {
-                    var a = (ContextMenu)this.FindResource("canvasMenu");
-                    CurrentPage.DrawingCanvasMenu = a;
+                    CurrentPage.DrawingCanvasMenu = (ContextMenu)this.FindResource("canvasMenu");
                      
                 }
 
                 if(CurrentPage.InformationMenu == null)
                 {
-                    var i = (ContextMenu)this.FindResource("informationMenu");
-                    CurrentPage.InformationMenu = i;
+                    CurrentPage.InformationMenu = (ContextMenu)this.FindResource("informationMenu");
                 }
 
             
@@ -273,11 +271,11 @@ namespace IrAnalysisTools
             else
             {
                 var height = this.page.ActualHeight;
-                var height1 = this.box.ActualHeight;
+                var boxHeight = this.box.ActualHeight;
                 
                 var scale = new ScaleTransform();
-                scale.ScaleX = height1 / height;
-                scale.ScaleY = height1 / height;
+                scale.ScaleX = boxHeight / height;
+                scale.ScaleY = boxHeight / height;
                 this.page.LayoutTransform = scale;
             }
 

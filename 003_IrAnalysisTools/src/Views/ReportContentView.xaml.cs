@@ -37,10 +37,10 @@ namespace IrAnalysisTools.Views
         public bool Saved { get; set; }
         DateTime mStartHoverTime = DateTime.MinValue;
         private AdornerLayer mAdornerLayer;
-        private DragDropAdorner adornerx;
+        private DragDropAdorner dragAdorner;
         private double currentWidth;
 
-        private AdornerLayer mAdornerLayer2;
+        private AdornerLayer mDropAdornerLayer;
         private DropAdorner adorner;
         private bool CanAdorner;
 
@@ -109,12 +109,12 @@ namespace IrAnalysisTools.Views
 
         private void SetArrowColorIndex(InformationArrow arrow)
         {
-            if(bo == false)
+            if(arrowComboIdle == false)
             {
                 return;
             }
 
-            bo = false;
+            arrowComboIdle = false;
             var stroke = (arrow.Stroke as SolidColorBrush).Color;
             if(stroke == Colors.Red)
             {
@@ -150,24 +150,24 @@ namespace IrAnalysisTools.Views
             }
 
             arrowCombo.Tag = arrow;
-            bo = true;
+            arrowComboIdle = true;
         }
 
-        bool bo = true;
+        bool arrowComboIdle = true;
         private void arrowCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if(bo == false)
+            if(arrowComboIdle == false)
             {
                 return;
             }
 
-            bo = false;
+            arrowComboIdle = false;
             if(arrowCombo.Tag is InformationArrow)
             {
                 (arrowCombo.Tag as InformationArrow).Stroke = (arrowCombo.SelectedItem as Border).Background;
                 Saved = false;
             }
-            bo = true;
+            arrowComboIdle = true;
         }
 
         private void SaveAs_Click(object sender, RoutedEventArgs e)
@@ -182,7 +182,7 @@ namespace IrAnalysisTools.Views
 
         private void loadClick(object sender, RoutedEventArgs e)
         {
-            bool? openFileDlg = new OpenFileDialog
+            new OpenFileDialog
             {
                 Filter = "lrp|*.lrp"
             }.ShowDialog();
@@ -360,14 +360,14 @@ namespace IrAnalysisTools.Views
 
         private void DoTempClear()
         {
-            var ss = AppDomain.CurrentDomain.BaseDirectory + "temp";
-            if(!Directory.Exists(ss))
+            var path = AppDomain.CurrentDomain.BaseDirectory + "temp";
+            if(!Directory.Exists(path))
             {
-                Directory.CreateDirectory(ss);
+                Directory.CreateDirectory(path);
             }
             else
             {
-                DirectoryInfo dyInfo = new DirectoryInfo(ss);
+                DirectoryInfo dyInfo = new DirectoryInfo(path);
                 foreach(FileInfo feInfo in dyInfo.GetFiles())
                 {
                     feInfo.Delete();
@@ -398,9 +398,9 @@ namespace IrAnalysisTools.Views
                     var fileName = path + "\\" + imageName;
                     if(!File.Exists(fileName))
                     {
-                        FileStream sw = new FileStream(fileName, FileMode.Create);
-                        sw.Write(bytes, 0, bytes.Length);
-                        sw.Close();
+                        FileStream fs = new FileStream(fileName, FileMode.Create);
+                        fs.Write(bytes, 0, bytes.Length);
+                        fs.Close();
                     }
 
                     var jpgFilePart = (JpgFilePart)tile.ImageRelativeData[1];
@@ -489,16 +489,16 @@ namespace IrAnalysisTools.Views
                 analysis.DUnitChanged(AnalysisViewModel.DistanceUnit.Metre, dUnit);
                 analysis.UnitChanged(AnalysisViewModel.TemperatureUnit.Celsius, tUnit);
 
-                var hdBmp = analysis.GetExtImage();
-                var irBmp = analysis.GetVisibleImage();
+                var irBmp = analysis.GetExtImage();
+                var hdBmp = analysis.GetVisibleImage();
 
                 if(changeT)
                 {
-                    if(hdBmp != null && irBmp != null)
+                    if(irBmp != null && hdBmp != null)
                     {
                         rpe.CurrentPage._type = TemplateType.C;
                     }
-                    else if(hdBmp != null)
+                    else if(irBmp != null)
                     {
                         rpe.CurrentPage._type = TemplateType.B;
                     }
@@ -519,7 +519,7 @@ namespace IrAnalysisTools.Views
                     if(rpe.CurrentPage._type == TemplateType.B)
                     {
                         var position = new Rect(20, 20, 710, 502.5);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(20, 540, 130, 110);
                         AddPm(analysis, position);
@@ -530,10 +530,10 @@ namespace IrAnalysisTools.Views
                     else if(rpe.CurrentPage._type == TemplateType.C)
                     {
                         var position = new Rect(20, 20, 560, 390);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(20, 430, 520, 390);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(600, 20, 130, 110);
                         AddPm(analysis, position);
@@ -544,10 +544,10 @@ namespace IrAnalysisTools.Views
                     else if(rpe.CurrentPage._type == TemplateType.D)
                     {
                         var position = new Rect(20, 20, 365, 243.75);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(395, 20, 325, 243.75);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(20, 300, 130, 110);
                         AddPm(analysis, position);
@@ -560,10 +560,10 @@ namespace IrAnalysisTools.Views
                         double left = rpe.CurrentPage.Left;
                         double top = rpe.CurrentPage.Top;
                         var position = new Rect(left + 20, top + 20, 560, 390);
-                        AddIr(analysis, hdBmp, position);
+                        AddIr(analysis, irBmp, position);
 
                         position = new Rect(left + 20, top + 430, 520, 390);
-                        AddHd(analysis, irBmp, position);
+                        AddHd(analysis, hdBmp, position);
 
                         position = new Rect(left + 600, top + 20, 130, 110);
                         AddPm(analysis, position);
@@ -610,14 +610,14 @@ namespace IrAnalysisTools.Views
                     rpe.CurrentPage.drawingCanvas.Children.Clear();
                 }
 
-                var hdBmp = analysis.GetExtImage();
-                var irBmp = analysis.GetVisibleImage();
+                var irBmp = analysis.GetExtImage();
+                var hdBmp = analysis.GetVisibleImage();
 
-                if(hdBmp != null && irBmp != null)
+                if(irBmp != null && hdBmp != null)
                 {
                     rpe.CurrentPage._type = TemplateType.C;
                 }
-                else if(hdBmp != null)
+                else if(irBmp != null)
                 {
                     rpe.CurrentPage._type = TemplateType.B;
                 }
@@ -630,7 +630,7 @@ namespace IrAnalysisTools.Views
                 if(rpe.CurrentPage._type == TemplateType.B)
                 {
                     var position = new Rect(20, 20, 710, 502.5);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(20, 540, 130, 110);
                     AddPm(analysis, position);
@@ -641,10 +641,10 @@ namespace IrAnalysisTools.Views
                 else if(rpe.CurrentPage._type == TemplateType.C)
                 {
                     var position = new Rect(20, 20, 560, 390);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(20, 430, 520, 390);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(600, 20, 130, 110);
                     AddPm(analysis, position);
@@ -655,10 +655,10 @@ namespace IrAnalysisTools.Views
                 else if(rpe.CurrentPage._type == TemplateType.D)
                 {
                     var position = new Rect(20, 20, 365, 243.75);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(395, 20, 325, 243.75);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(20, 300, 130, 110);
                     AddPm(analysis, position);
@@ -671,10 +671,10 @@ namespace IrAnalysisTools.Views
                     double left = rpe.CurrentPage.Left;
                     double top = rpe.CurrentPage.Top;
                     var position = new Rect(left + 20, top + 20, 560, 390);
-                    AddIr(analysis, hdBmp, position);
+                    AddIr(analysis, irBmp, position);
 
                     position = new Rect(left + 20, top + 430, 520, 390);
-                    AddHd(analysis, irBmp, position);
+                    AddHd(analysis, hdBmp, position);
 
                     position = new Rect(left + 600, top + 20, 130, 110);
                     AddPm(analysis, position);
@@ -739,10 +739,10 @@ namespace IrAnalysisTools.Views
                 FormattedText formatModel = new FormattedText(analysis.CameraInfo.CameraModel, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
                 string Name = analysis.PicInfo.PictureName;
-                double numna = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
-                if(Name.Length > numna)
+                double maxNameLength = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
+                if(Name.Length > maxNameLength)
                 {
-                    Name = Name.Substring(0, (int)numna - 2) + "...";
+                    Name = Name.Substring(0, (int)maxNameLength - 2) + "...";
                 }
                 FormattedText formatName = new FormattedText(Name, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
@@ -923,10 +923,10 @@ namespace IrAnalysisTools.Views
                 FormattedText formatModel = new FormattedText(analysis.CameraInfo.CameraModel, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
                 string Name = analysis.PicInfo.PictureName;
-                double numna = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
-                if(Name.Length > numna)
+                double maxNameLength = (position.Width - 75 - formatTime.Width - formatModel.Width) / 10;
+                if(Name.Length > maxNameLength)
                 {
-                    Name = Name.Substring(0, (int)numna - 2) + "...";
+                    Name = Name.Substring(0, (int)maxNameLength - 2) + "...";
                 }
                 FormattedText formatName = new FormattedText(Name, System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, type, 12, new SolidColorBrush(Colors.Black));
 
@@ -993,8 +993,7 @@ namespace IrAnalysisTools.Views
                 FileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-ffff")
             };
 
-            bool? openFileDlg = dlg.ShowDialog();
-            if(openFileDlg == true)
+            if(dlg.ShowDialog() == true)
             {
                 PdfDocument document = new PdfDocument();
 
@@ -1085,29 +1084,29 @@ namespace IrAnalysisTools.Views
             {
                 return;
             }
-            ListBoxItem treeViewItem =
+            ListBoxItem listBoxItem =
                   Utility.FindVisualParent<ListBoxItem>(result.VisualHit);
 
-            if(treeViewItem == null
-                  || treeViewItem.Content != pdfs.SelectedItem
+            if(listBoxItem == null
+                  || listBoxItem.Content != pdfs.SelectedItem
                   || !(pdfs.SelectedItem is PDFItemViewModel))
             {
                 return;
             }
 
-            adornerx = new DragDropAdorner(treeViewItem);
+            dragAdorner = new DragDropAdorner(listBoxItem);
             mAdornerLayer = AdornerLayer.GetAdornerLayer(gridLst);
             if(mAdornerLayer != null)
             {
-                mAdornerLayer.Add(adornerx);
-                DataObject dragData = new DataObject(treeViewItem.Content as PDFItemViewModel);
+                mAdornerLayer.Add(dragAdorner);
+                DataObject dragData = new DataObject(listBoxItem.Content as PDFItemViewModel);
                 DragDrop.DoDragDrop(pdfs, dragData, DragDropEffects.Copy);
 
                 mStartHoverTime = DateTime.MinValue;
 
                 if(mAdornerLayer != null)
                 {
-                    mAdornerLayer.Remove(adornerx);
+                    mAdornerLayer.Remove(dragAdorner);
                     mAdornerLayer = null;
                 }
             }
@@ -1123,7 +1122,6 @@ namespace IrAnalysisTools.Views
 
         private void pdfs_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            var idx = (sender as ListBox).SelectedIndex;
             if(e.ClickCount == 4)
             {
                 e.Handled = true;
@@ -1143,11 +1141,11 @@ namespace IrAnalysisTools.Views
             {
                 var sourceItem = pdfs.SelectedItem as PDFItemViewModel;
 
-                ListBoxItem treeViewItem =
+                ListBoxItem listBoxItem =
                       Utility.FindVisualParent<ListBoxItem>(result.VisualHit);
-                if(treeViewItem != null)
+                if(listBoxItem != null)
                 {
-                    var targitItem = treeViewItem.Content as PDFItemViewModel;
+                    var targitItem = listBoxItem.Content as PDFItemViewModel;
 
                     int targetIndex = reportVM.PdfCollection.IndexOf(targitItem);
                     reportVM.PdfCollection.Remove(sourceItem);
@@ -1158,7 +1156,7 @@ namespace IrAnalysisTools.Views
 
                     if(mAdornerLayer != null)
                     {
-                        mAdornerLayer.Remove(adornerx);
+                        mAdornerLayer.Remove(dragAdorner);
                         mAdornerLayer = null;
                     }
                 }
@@ -1222,10 +1220,10 @@ namespace IrAnalysisTools.Views
 
             try
             {
-                var arr = e.Data.GetData(typeof(ReportItemViewModel)) as ReportItemViewModel;
-                if(arr != null)
+                var reportItem = e.Data.GetData(typeof(ReportItemViewModel)) as ReportItemViewModel;
+                if(reportItem != null)
                 {
-                    AddAnalysis(arr.FilePath, false);
+                    AddAnalysis(reportItem.FilePath, false);
                 }
             }
             catch { }
@@ -1245,9 +1243,7 @@ namespace IrAnalysisTools.Views
                 FileName = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ffff"),
                 Filter = "lrp|*.lrp"
             };
-            bool? openFileDlg = dlg.ShowDialog();
-
-            if(openFileDlg == true)
+            if(dlg.ShowDialog() == true)
             {
                 var _path = Path.GetDirectoryName(dlg.FileName);
                 var _fileName = Path.GetFileNameWithoutExtension(dlg.FileName);
@@ -1340,7 +1336,7 @@ namespace IrAnalysisTools.Views
             }
 
             const double dpi = 96d;
-            RenderTargetBitmap rtb = new RenderTargetBitmap((int)(width = (int)bounds.Width), (int)(height = (int)bounds.Height), dpi, dpi, PixelFormats.Pbgra32);
+            RenderTargetBitmap rtb = new RenderTargetBitmap(width = (int)bounds.Width, height = (int)bounds.Height, dpi, dpi, PixelFormats.Pbgra32);
             DrawingVisual dv = new DrawingVisual();
             using(DrawingContext ctx = dv.RenderOpen())
             {
@@ -1394,13 +1390,13 @@ namespace IrAnalysisTools.Views
                 var file = dialog.FileName;
                 var bts = File.ReadAllBytes(file);
 
-                var aa = Path.GetExtension(file);
+                var extension = Path.GetExtension(file);
                 var iconType = IconType.Ico;
-                if(aa.ToUpper() == ".JPG" || aa.ToUpper() == ".JPEG")
+                if(extension.ToUpper() == ".JPG" || extension.ToUpper() == ".JPEG")
                 {
                     iconType = IconType.Jpg;
                 }
-                else if(aa.ToUpper() == ".PNG")
+                else if(extension.ToUpper() == ".PNG")
                 {
                     iconType = IconType.Png;
                 }
@@ -1556,22 +1552,21 @@ namespace IrAnalysisTools.Views
         private void pdfs_DragEnter(object sender, DragEventArgs e)
         {
             var grdItem = sender as Grid;
-            var grid = grdItem;
             adorner = new DropAdorner(grdItem);
-            mAdornerLayer2 = AdornerLayer.GetAdornerLayer(grid);
-            mAdornerLayer2.Add(adorner);
+            mDropAdornerLayer = AdornerLayer.GetAdornerLayer(grdItem);
+            mDropAdornerLayer.Add(adorner);
         }
 
         private void pdfs_DragLeave(object sender, DragEventArgs e)
         {
-            mAdornerLayer2?.Remove(adorner);
-            mAdornerLayer2 = null;
+            mDropAdornerLayer?.Remove(adorner);
+            mDropAdornerLayer = null;
         }
 
         private void grdItem_Drop(object sender, DragEventArgs e)
         {
-            mAdornerLayer2?.Remove(adorner);
-            mAdornerLayer2 = null;
+            mDropAdornerLayer?.Remove(adorner);
+            mDropAdornerLayer = null;
         }
 
         private void iconChk_Checked(object sender, RoutedEventArgs e)
