@@ -4727,12 +4727,12 @@ namespace IrAnalysisTools
 
         private void fvm_OnFusionChanged(object sender, EventArgs e)
         {
-            Int32 challangeID = (IsJoin << 1) + IsFusion;
+            Int32 joinFusionMode = (IsJoin << 1) + IsFusion;
             FusionViewModel vm = sender as FusionViewModel;
             switch (vm.CurrentValueChangeType)
             {
                 case FusionViewModel.ValueChangeType.Scale:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         MagnificalInfraredSource = GetRawImage(vm.ZoomFactor);
                         if (MagnificalInfraredSource != null)
@@ -4743,7 +4743,7 @@ namespace IrAnalysisTools
                             this.OnPropertyChanged("ImageSource");
                             this.OnPropertyChanged("MagnificalInfraredSource");
                         }
-                    }else if (challangeID==1)
+                    }else if (joinFusionMode==1)
                     {
                         MagnificalInfraredSource = GetRawImage(vm.ZoomFactor);
                         if (MagnificalInfraredSource != null)
@@ -4761,29 +4761,29 @@ namespace IrAnalysisTools
                     }
                     break;
                 case FusionViewModel.ValueChangeType.VScale:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         Scale = vm.VisibleZoomFactor;
                     }
-                    else if(challangeID==1)
+                    else if(joinFusionMode==1)
                     {
                         Scale = vm.VisibleZoomFactor;
                     }
                     break;
                 case FusionViewModel.ValueChangeType.Translate:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         TranX = vm.XOffset;
                         TranY = vm.YOffset;
                     }
-                    else if(challangeID==1)
+                    else if(joinFusionMode==1)
                     {
                         TranX = vm.XOffset;
                         TranY = vm.YOffset;
                     }
                     break;
                 case FusionViewModel.ValueChangeType.Level:
-                    if(challangeID==1)
+                    if(joinFusionMode==1)
                         Level = vm.Level / 100.0;
                     break;
                 case FusionViewModel.ValueChangeType.None:
