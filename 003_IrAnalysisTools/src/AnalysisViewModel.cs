@@ -1827,8 +1827,8 @@ namespace IrAnalysisTools
                 }
                 else if(gb.GetGraphicsType() == GraphicsBase.GraphicsTypes.TextBlock)
                 {
-                    var triangle = gb as GraphicsTextBlock;
-                    if (triangle.RelateId == entityId)
+                    var textBlock = gb as GraphicsTextBlock;
+                    if (textBlock.RelateId == entityId)
                     {
                         graphicsList.Add(gb);
                     }
@@ -1849,8 +1849,8 @@ namespace IrAnalysisTools
                 GraphicsBase graphics = (GraphicsBase)canvas.graphicsList[i];
                 if (graphics.GetGraphicsType() == GraphicsBase.GraphicsTypes.TextBlock)
                 {
-                    var triangle = graphics as GraphicsTextBlock;
-                    if (triangle.RelateId == graphicsId)
+                    var textBlock = graphics as GraphicsTextBlock;
+                    if (textBlock.RelateId == graphicsId)
                     {
                         canvas.graphicsList.RemoveAt(i);
                     }
