@@ -3291,11 +3291,11 @@ namespace IrAnalysisTools
                                     break;
                                 case SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE:
                                     {
-                                        SDK_ELLIPSE stockConvas = (SDK_ELLIPSE)BytesToStruct(stockPst.stockData.abData, typeof(SDK_ELLIPSE));
-                                        areaInfo.XList.Add(stockConvas.x1);
-                                        areaInfo.XList.Add(stockConvas.x2);
-                                        areaInfo.YList.Add(stockConvas.y1);
-                                        areaInfo.YList.Add(stockConvas.y2);
+                                        SDK_ELLIPSE stockEllipse = (SDK_ELLIPSE)BytesToStruct(stockPst.stockData.abData, typeof(SDK_ELLIPSE));
+                                        areaInfo.XList.Add(stockEllipse.x1);
+                                        areaInfo.XList.Add(stockEllipse.x2);
+                                        areaInfo.YList.Add(stockEllipse.y1);
+                                        areaInfo.YList.Add(stockEllipse.y2);
                                     }
                                     break;
                                 case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
@@ -3396,16 +3396,16 @@ namespace IrAnalysisTools
                             {
                                 pPstObject[i].enType = SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE;
 
-                                SDK_ELLIPSE stockConvas;
-                                stockConvas = new SDK_ELLIPSE();
-                                stockConvas.xcentre = 0;
-                                stockConvas.ycentre = 0;
-                                stockConvas.x1 = (UInt16)area.XList[0];
-                                stockConvas.y1 = (UInt16)area.YList[0];
-                                stockConvas.x2 = (UInt16)area.XList[1];
-                                stockConvas.y2 = (UInt16)area.YList[1];
-                                Byte[] stockCanvasByte = StructToBytes(stockConvas);
-                                Array.Copy(stockCanvasByte, pPstObject[i].stockData.abData, stockCanvasByte.Length);
+                                SDK_ELLIPSE stockEllipse;
+                                stockEllipse = new SDK_ELLIPSE();
+                                stockEllipse.xcentre = 0;
+                                stockEllipse.ycentre = 0;
+                                stockEllipse.x1 = (UInt16)area.XList[0];
+                                stockEllipse.y1 = (UInt16)area.YList[0];
+                                stockEllipse.x2 = (UInt16)area.XList[1];
+                                stockEllipse.y2 = (UInt16)area.YList[1];
+                                Byte[] stockEllipseByte = StructToBytes(stockEllipse);
+                                Array.Copy(stockEllipseByte, pPstObject[i].stockData.abData, stockEllipseByte.Length);
                             }
                             break;
                         case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
