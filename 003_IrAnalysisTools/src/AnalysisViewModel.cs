@@ -1767,41 +1767,41 @@ namespace IrAnalysisTools
             int nValue = 1;
             int plus = 0;
             string head = "";
-            List<AreaViewModel> _areaList;
+            List<AreaViewModel> sameTypeList;
 
             switch (graphicsType)
             {
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_LINE:
-                    _areaList = lis;
+                    sameTypeList = lis;
                     head = "Li";
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_BOX:
-                    _areaList = res;
+                    sameTypeList = res;
                     head = "Re";
                     plus = lis.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE:
-                    _areaList = ele;
+                    sameTypeList = ele;
                     head = "El";
                     plus = lis.Count + res.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
-                    _areaList = pos;
+                    sameTypeList = pos;
                     head = "Po";
                     plus = lis.Count + res.Count + ele.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_SPOT:
-                    _areaList = pts;
+                    sameTypeList = pts;
                     head = "Pt";
                     plus = lis.Count + res.Count + ele.Count + pos.Count;
                     break;
                 default:
-                    _areaList = lis;
+                    sameTypeList = lis;
                     break;
             }
             while (true)
             {
-                if (!_areaList.Any(d => d.Name == string.Format("{0}{1}", head, nValue)))
+                if (!sameTypeList.Any(d => d.Name == string.Format("{0}{1}", head, nValue)))
                 {
                     name = head + nValue.ToString();
                     location = plus + nValue - 1;
