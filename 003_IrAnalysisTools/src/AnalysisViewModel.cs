@@ -1621,12 +1621,12 @@ namespace IrAnalysisTools
                 head[7] = (byte)(head.Length >> 24);
                 if (fileByte.Length > 0)
                 {
-                    bool MM = false;
+                    bool littleEndian = false;
                     if (fileByte[0] == 0x49 && fileByte[1] == 0x49)
                     {
-                        MM = true;
+                        littleEndian = true;
                     }
-                    if (MM)
+                    if (littleEndian)
                     {
                         Array.Resize(ref head, head.Length + 2);
                         head[head.Length - 2] = 0x05;
