@@ -3076,15 +3076,15 @@ namespace IrAnalysisTools
             extImgInfo.usHeight = (UInt16)source.PixelHeight;
             extImgInfo.usStride = (UInt16)(source.PixelWidth * 3);
             extImgInfo.pucData = pucData;
-            IntPtr ptrCmt = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_EXT_IMG)));//申请内存  
-            Marshal.StructureToPtr(extImgInfo, ptrCmt, false);
+            IntPtr ptrExtImg = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_EXT_IMG)));//申请内存  
+            Marshal.StructureToPtr(extImgInfo, ptrExtImg, false);
 
             SDK_DATA extTmpInfo;
             extTmpInfo = new SDK_DATA();
             extTmpInfo.enType = SDK_DATA_TYPE.SDK_DATAID_EXT_IMG;
-            extTmpInfo.pvData = ptrCmt;
-            IntPtr ptrCmtStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
-            Marshal.StructureToPtr(extTmpInfo, ptrCmtStr, false);
+            extTmpInfo.pvData = ptrExtImg;
+            IntPtr ptrExtImgStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
+            Marshal.StructureToPtr(extTmpInfo, ptrExtImgStr, false);
             Int32 nResult = IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
             pin.Free();
             Boolean isOK = false;
@@ -3093,8 +3093,8 @@ namespace IrAnalysisTools
                 isOK = true;
             }
 
-            Marshal.FreeHGlobal(ptrCmt);
-            Marshal.FreeHGlobal(ptrCmtStr);
+            Marshal.FreeHGlobal(ptrExtImg);
+            Marshal.FreeHGlobal(ptrExtImgStr);
 
             return isOK;
         }
@@ -4685,11 +4685,11 @@ namespace IrAnalysisTools
             extTmpInfo.enType = SDK_DATA_TYPE.SDK_DATAID_FUSION;
             extTmpInfo.pvData = ptrFu;
 
-            IntPtr ptrDispStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
-            Marshal.StructureToPtr(extTmpInfo, ptrDispStr, false);
+            IntPtr ptrFuStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
+            Marshal.StructureToPtr(extTmpInfo, ptrFuStr, false);
             IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
             Marshal.FreeHGlobal(ptrFu);
-            Marshal.FreeHGlobal(ptrDispStr);
+            Marshal.FreeHGlobal(ptrFuStr);
         }
 
         private Visibility fusionVisibility = Visibility.Collapsed;
