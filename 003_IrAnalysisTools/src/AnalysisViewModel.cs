@@ -2392,7 +2392,7 @@ namespace IrAnalysisTools
 
         #endregion
 
-        public Boolean GetRawIntPtr()
+        public Boolean GetRawImageInfo()
         {
             if (_lffHandle == IntPtr.Zero)
             {
@@ -3622,7 +3622,7 @@ namespace IrAnalysisTools
                 }
                 if (!_loaded)
                 {
-                    GetRawIntPtr();
+                    GetRawImageInfo();
                     GetFusionInfo();
                     if (_rawWidth >= 640)
                     {

@@ -140,7 +140,7 @@ namespace IrAnalysisTools.Views
                 CanLoad = new1.PreloadLcr(path);
                 if (CanLoad)
                 {
-                    new1.GetRawIntPtr();
+                    new1.GetRawImageInfo();
                     new1.MagnificalInfraredSource = new1.GetRawImage(1.0f);
                     new1.OriginalVisibleSource = new1.GetVisibleImage();
 
