@@ -983,7 +983,7 @@ namespace IrAnalysisTools
                 {
                     if (areaInfo.Type != SDK_SHAPE_TYPE.SDK_SHAPEID_SPOT)
                     {
-                        Double size = 10;
+                        Double size = AreaTriangleSize;
                         if (areaInfo.MaxPos.X > -1)
                         {
                             if (areaInfo.MaxPos.Y > -1)
