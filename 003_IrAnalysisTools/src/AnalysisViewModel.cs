@@ -1495,7 +1495,7 @@ namespace IrAnalysisTools
             SetMeasureInfo();
             SetGPSInfo();
             SetDisplayInfo();
-            SetFusionInfo(FusionVMList[0].Level, (Int16)FusionVMList[0].XOffset, (Int16)FusionVMList[0].YOffset, (Single)FusionVMList[0].ZoomFactor);
+            SetFusionInfo(FusionVMList[0].Level, (Int16)FusionVMList[0].XOffset, (Int16)FusionVMList[0].YOffset, FusionVMList[0].ZoomFactor);
 
             SetAGCInfo(WideTempAuto, WideUpperTemp, WideLowerTemp, true);
             SetColorPaleteIndex(PaletteIndex);
@@ -2516,11 +2516,11 @@ namespace IrAnalysisTools
                 PercentageToTemperature(TemperatureExchangeType.All);
                 if (indexMax > -1 && indexMax < length)
                 {
-                    _maxPos = new Point((Double)xTmp[indexMax], (Double)yTmp[indexMax]);
+                    _maxPos = new Point(xTmp[indexMax], yTmp[indexMax]);
                 }
                 if (indexMin > -1 && indexMin < length)
                 {
-                    _minPos = new Point((Double)xTmp[indexMin], (Double)yTmp[indexMin]);
+                    _minPos = new Point(xTmp[indexMin], yTmp[indexMin]);
                 }
             }
         }
@@ -2736,7 +2736,7 @@ namespace IrAnalysisTools
                 if (extTmpInfo.enType == SDK_DATA_TYPE.SDK_DATAID_TXTCMT)
                 {
                     SDK_TXTCMT TxtInfo = (SDK_TXTCMT)Marshal.PtrToStructure(extTmpInfo.pvData, new SDK_TXTCMT().GetType());
-                    if (TxtInfo.uiLen > (UInt32)0 && extTmpInfo.pvData != IntPtr.Zero)
+                    if (TxtInfo.uiLen > 0 && extTmpInfo.pvData != IntPtr.Zero)
                     {
                         PHOTO_TXT photoTxt = (PHOTO_TXT)Marshal.PtrToStructure(TxtInfo.pcTxtCmt, new PHOTO_TXT().GetType());
                     }
@@ -3317,8 +3317,8 @@ namespace IrAnalysisTools
                             }
 
                             areaInfo.Name = stockPst.stLabel.acName;
-                            areaInfo.NameX = (Int32)(stockPst.stLabel.usX);
-                            areaInfo.NameY = (Int32)(stockPst.stLabel.usY);
+                            areaInfo.NameX = stockPst.stLabel.usX;
+                            areaInfo.NameY = stockPst.stLabel.usY;
                             AreaList.Add(areaInfo);
                         }
                     }
@@ -4037,7 +4037,7 @@ namespace IrAnalysisTools
 
                 }
                 var oper = AlertVMList[0].Operator;
-                switch ((char)oper)
+                switch (oper)
                 {
                     case '∈':
                         MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
@@ -4074,7 +4074,7 @@ namespace IrAnalysisTools
                 return;
             }
             var oper = vm.Operator;
-            switch ((char)oper)
+            switch (oper)
             {
                 case '∈':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
@@ -4904,7 +4904,7 @@ namespace IrAnalysisTools
                 try
                 {
                     // 可见光
-                    WriteableBitmap platevis = new WriteableBitmap((Int32)_imgWidth, (Int32)_imgHeight, 96, 96, PixelFormats.Bgr24, null);
+                    WriteableBitmap platevis = new WriteableBitmap(_imgWidth, _imgHeight, 96, 96, PixelFormats.Bgr24, null);
                     platevis.Lock();
                     platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.PixelWidth * 3, 0);
                     platevis.Unlock();
