@@ -3143,8 +3143,7 @@ namespace IrAnalysisTools
                                 bitMap.DecodePixelWidth = superWidth;
                                 bitMap.EndInit();
 
-                                WriteableBitmap plate = new WriteableBitmap(bitMap);
-                                return plate;
+                                return new WriteableBitmap(bitMap);
                             }
                         }
                     }
