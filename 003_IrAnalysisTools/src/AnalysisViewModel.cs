@@ -983,7 +983,7 @@ namespace IrAnalysisTools
                 {
                     if (areaInfo.Type != SDK_SHAPE_TYPE.SDK_SHAPEID_SPOT)
                     {
-                        Double size = 10;
+                        Double size = AreaTriangleSize;
                         if (areaInfo.MaxPos.X > -1)
                         {
                             if (areaInfo.MaxPos.Y > -1)
@@ -1495,7 +1495,7 @@ namespace IrAnalysisTools
             SetMeasureInfo();
             SetGPSInfo();
             SetDisplayInfo();
-            SetFusionInfo(FusionVMList[0].Level, (Int16)FusionVMList[0].XOffset, (Int16)FusionVMList[0].YOffset, (Single)FusionVMList[0].ZoomFactor);
+            SetFusionInfo(FusionVMList[0].Level, (Int16)FusionVMList[0].XOffset, (Int16)FusionVMList[0].YOffset, FusionVMList[0].ZoomFactor);
 
             SetAGCInfo(WideTempAuto, WideUpperTemp, WideLowerTemp, true);
             SetColorPaleteIndex(PaletteIndex);
@@ -1621,12 +1621,12 @@ namespace IrAnalysisTools
                 head[7] = (byte)(head.Length >> 24);
                 if (fileByte.Length > 0)
                 {
-                    bool MM = false;
+                    bool littleEndian = false;
                     if (fileByte[0] == 0x49 && fileByte[1] == 0x49)
                     {
-                        MM = true;
+                        littleEndian = true;
                     }
-                    if (MM)
+                    if (littleEndian)
                     {
                         Array.Resize(ref head, head.Length + 2);
                         head[head.Length - 2] = 0x05;
@@ -1767,41 +1767,41 @@ namespace IrAnalysisTools
             int nValue = 1;
             int plus = 0;
             string head = "";
-            List<AreaViewModel> _areaList;
+            List<AreaViewModel> sameTypeList;
 
             switch (graphicsType)
             {
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_LINE:
-                    _areaList = lis;
+                    sameTypeList = lis;
                     head = "Li";
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_BOX:
-                    _areaList = res;
+                    sameTypeList = res;
                     head = "Re";
                     plus = lis.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE:
-                    _areaList = ele;
+                    sameTypeList = ele;
                     head = "El";
                     plus = lis.Count + res.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
-                    _areaList = pos;
+                    sameTypeList = pos;
                     head = "Po";
                     plus = lis.Count + res.Count + ele.Count;
                     break;
                 case SDK_SHAPE_TYPE.SDK_SHAPEID_SPOT:
-                    _areaList = pts;
+                    sameTypeList = pts;
                     head = "Pt";
                     plus = lis.Count + res.Count + ele.Count + pos.Count;
                     break;
                 default:
-                    _areaList = lis;
+                    sameTypeList = lis;
                     break;
             }
             while (true)
             {
-                if (!_areaList.Any(d => d.Name == string.Format("{0}{1}", head, nValue)))
+                if (!sameTypeList.Any(d => d.Name == string.Format("{0}{1}", head, nValue)))
                 {
                     name = head + nValue.ToString();
                     location = plus + nValue - 1;
@@ -1827,8 +1827,8 @@ namespace IrAnalysisTools
                 }
                 else if(gb.GetGraphicsType() == GraphicsBase.GraphicsTypes.TextBlock)
                 {
-                    var triangle = gb as GraphicsTextBlock;
-                    if (triangle.RelateId == entityId)
+                    var textBlock = gb as GraphicsTextBlock;
+                    if (textBlock.RelateId == entityId)
                     {
                         graphicsList.Add(gb);
                     }
@@ -1849,8 +1849,8 @@ namespace IrAnalysisTools
                 GraphicsBase graphics = (GraphicsBase)canvas.graphicsList[i];
                 if (graphics.GetGraphicsType() == GraphicsBase.GraphicsTypes.TextBlock)
                 {
-                    var triangle = graphics as GraphicsTextBlock;
-                    if (triangle.RelateId == graphicsId)
+                    var textBlock = graphics as GraphicsTextBlock;
+                    if (textBlock.RelateId == graphicsId)
                     {
                         canvas.graphicsList.RemoveAt(i);
                     }
@@ -2392,7 +2392,7 @@ namespace IrAnalysisTools
 
         #endregion
 
-        public Boolean GetRawIntPtr()
+        public Boolean GetRawImageInfo()
         {
             if (_lffHandle == IntPtr.Zero)
             {
@@ -2516,11 +2516,11 @@ namespace IrAnalysisTools
                 PercentageToTemperature(TemperatureExchangeType.All);
                 if (indexMax > -1 && indexMax < length)
                 {
-                    _maxPos = new Point((Double)xTmp[indexMax], (Double)yTmp[indexMax]);
+                    _maxPos = new Point(xTmp[indexMax], yTmp[indexMax]);
                 }
                 if (indexMin > -1 && indexMin < length)
                 {
-                    _minPos = new Point((Double)xTmp[indexMin], (Double)yTmp[indexMin]);
+                    _minPos = new Point(xTmp[indexMin], yTmp[indexMin]);
                 }
             }
         }
@@ -2736,7 +2736,7 @@ namespace IrAnalysisTools
                 if (extTmpInfo.enType == SDK_DATA_TYPE.SDK_DATAID_TXTCMT)
                 {
                     SDK_TXTCMT TxtInfo = (SDK_TXTCMT)Marshal.PtrToStructure(extTmpInfo.pvData, new SDK_TXTCMT().GetType());
-                    if (TxtInfo.uiLen > (UInt32)0 && extTmpInfo.pvData != IntPtr.Zero)
+                    if (TxtInfo.uiLen > 0 && extTmpInfo.pvData != IntPtr.Zero)
                     {
                         PHOTO_TXT photoTxt = (PHOTO_TXT)Marshal.PtrToStructure(TxtInfo.pcTxtCmt, new PHOTO_TXT().GetType());
                     }
@@ -3076,15 +3076,15 @@ namespace IrAnalysisTools
             extImgInfo.usHeight = (UInt16)source.PixelHeight;
             extImgInfo.usStride = (UInt16)(source.PixelWidth * 3);
             extImgInfo.pucData = pucData;
-            IntPtr ptrCmt = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_EXT_IMG)));//申请内存  
-            Marshal.StructureToPtr(extImgInfo, ptrCmt, false);
+            IntPtr ptrExtImg = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_EXT_IMG)));//申请内存  
+            Marshal.StructureToPtr(extImgInfo, ptrExtImg, false);
 
             SDK_DATA extTmpInfo;
             extTmpInfo = new SDK_DATA();
             extTmpInfo.enType = SDK_DATA_TYPE.SDK_DATAID_EXT_IMG;
-            extTmpInfo.pvData = ptrCmt;
-            IntPtr ptrCmtStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
-            Marshal.StructureToPtr(extTmpInfo, ptrCmtStr, false);
+            extTmpInfo.pvData = ptrExtImg;
+            IntPtr ptrExtImgStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
+            Marshal.StructureToPtr(extTmpInfo, ptrExtImgStr, false);
             Int32 nResult = IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
             pin.Free();
             Boolean isOK = false;
@@ -3093,8 +3093,8 @@ namespace IrAnalysisTools
                 isOK = true;
             }
 
-            Marshal.FreeHGlobal(ptrCmt);
-            Marshal.FreeHGlobal(ptrCmtStr);
+            Marshal.FreeHGlobal(ptrExtImg);
+            Marshal.FreeHGlobal(ptrExtImgStr);
 
             return isOK;
         }
@@ -3143,8 +3143,7 @@ namespace IrAnalysisTools
                                 bitMap.DecodePixelWidth = superWidth;
                                 bitMap.EndInit();
 
-                                WriteableBitmap plate = new WriteableBitmap(bitMap);
-                                return plate;
+                                return new WriteableBitmap(bitMap);
                             }
                         }
                     }
@@ -3291,11 +3290,11 @@ namespace IrAnalysisTools
                                     break;
                                 case SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE:
                                     {
-                                        SDK_ELLIPSE stockConvas = (SDK_ELLIPSE)BytesToStruct(stockPst.stockData.abData, typeof(SDK_ELLIPSE));
-                                        areaInfo.XList.Add(stockConvas.x1);
-                                        areaInfo.XList.Add(stockConvas.x2);
-                                        areaInfo.YList.Add(stockConvas.y1);
-                                        areaInfo.YList.Add(stockConvas.y2);
+                                        SDK_ELLIPSE stockEllipse = (SDK_ELLIPSE)BytesToStruct(stockPst.stockData.abData, typeof(SDK_ELLIPSE));
+                                        areaInfo.XList.Add(stockEllipse.x1);
+                                        areaInfo.XList.Add(stockEllipse.x2);
+                                        areaInfo.YList.Add(stockEllipse.y1);
+                                        areaInfo.YList.Add(stockEllipse.y2);
                                     }
                                     break;
                                 case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
@@ -3317,8 +3316,8 @@ namespace IrAnalysisTools
                             }
 
                             areaInfo.Name = stockPst.stLabel.acName;
-                            areaInfo.NameX = (Int32)(stockPst.stLabel.usX);
-                            areaInfo.NameY = (Int32)(stockPst.stLabel.usY);
+                            areaInfo.NameX = stockPst.stLabel.usX;
+                            areaInfo.NameY = stockPst.stLabel.usY;
                             AreaList.Add(areaInfo);
                         }
                     }
@@ -3396,16 +3395,16 @@ namespace IrAnalysisTools
                             {
                                 pPstObject[i].enType = SDK_SHAPE_TYPE.SDK_SHAPEID_ELLIPSE;
 
-                                SDK_ELLIPSE stockConvas;
-                                stockConvas = new SDK_ELLIPSE();
-                                stockConvas.xcentre = 0;
-                                stockConvas.ycentre = 0;
-                                stockConvas.x1 = (UInt16)area.XList[0];
-                                stockConvas.y1 = (UInt16)area.YList[0];
-                                stockConvas.x2 = (UInt16)area.XList[1];
-                                stockConvas.y2 = (UInt16)area.YList[1];
-                                Byte[] stockCanvasByte = StructToBytes(stockConvas);
-                                Array.Copy(stockCanvasByte, pPstObject[i].stockData.abData, stockCanvasByte.Length);
+                                SDK_ELLIPSE stockEllipse;
+                                stockEllipse = new SDK_ELLIPSE();
+                                stockEllipse.xcentre = 0;
+                                stockEllipse.ycentre = 0;
+                                stockEllipse.x1 = (UInt16)area.XList[0];
+                                stockEllipse.y1 = (UInt16)area.YList[0];
+                                stockEllipse.x2 = (UInt16)area.XList[1];
+                                stockEllipse.y2 = (UInt16)area.YList[1];
+                                Byte[] stockEllipseByte = StructToBytes(stockEllipse);
+                                Array.Copy(stockEllipseByte, pPstObject[i].stockData.abData, stockEllipseByte.Length);
                             }
                             break;
                         case SDK_SHAPE_TYPE.SDK_SHAPEID_POLGON:
@@ -3622,7 +3621,7 @@ namespace IrAnalysisTools
                 }
                 if (!_loaded)
                 {
-                    GetRawIntPtr();
+                    GetRawImageInfo();
                     GetFusionInfo();
                     if (_rawWidth >= 640)
                     {
@@ -4037,7 +4036,7 @@ namespace IrAnalysisTools
 
                 }
                 var oper = AlertVMList[0].Operator;
-                switch ((char)oper)
+                switch (oper)
                 {
                     case '∈':
                         MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
@@ -4074,7 +4073,7 @@ namespace IrAnalysisTools
                 return;
             }
             var oper = vm.Operator;
-            switch ((char)oper)
+            switch (oper)
             {
                 case '∈':
                     MagnificalInfraredSource = GetAlertSource(afTemp, _rawWidth, _rawHeight, UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value1), UnitChangeTool(currentUnit, TemperatureUnit.Celsius, (Single)AlertVMList[0].Value2)
@@ -4685,11 +4684,11 @@ namespace IrAnalysisTools
             extTmpInfo.enType = SDK_DATA_TYPE.SDK_DATAID_FUSION;
             extTmpInfo.pvData = ptrFu;
 
-            IntPtr ptrDispStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
-            Marshal.StructureToPtr(extTmpInfo, ptrDispStr, false);
+            IntPtr ptrFuStr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SDK_DATA)));
+            Marshal.StructureToPtr(extTmpInfo, ptrFuStr, false);
             IrAnalysisSDKHelper.IR_SDK_DataOption(_lffHandle, ref extTmpInfo, 1);
             Marshal.FreeHGlobal(ptrFu);
-            Marshal.FreeHGlobal(ptrDispStr);
+            Marshal.FreeHGlobal(ptrFuStr);
         }
 
         private Visibility fusionVisibility = Visibility.Collapsed;
@@ -4727,12 +4726,12 @@ namespace IrAnalysisTools
 
         private void fvm_OnFusionChanged(object sender, EventArgs e)
         {
-            Int32 challangeID = (IsJoin << 1) + IsFusion;
+            Int32 joinFusionMode = (IsJoin << 1) + IsFusion;
             FusionViewModel vm = sender as FusionViewModel;
             switch (vm.CurrentValueChangeType)
             {
                 case FusionViewModel.ValueChangeType.Scale:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         MagnificalInfraredSource = GetRawImage(vm.ZoomFactor);
                         if (MagnificalInfraredSource != null)
@@ -4743,7 +4742,7 @@ namespace IrAnalysisTools
                             this.OnPropertyChanged("ImageSource");
                             this.OnPropertyChanged("MagnificalInfraredSource");
                         }
-                    }else if (challangeID==1)
+                    }else if (joinFusionMode==1)
                     {
                         MagnificalInfraredSource = GetRawImage(vm.ZoomFactor);
                         if (MagnificalInfraredSource != null)
@@ -4761,29 +4760,29 @@ namespace IrAnalysisTools
                     }
                     break;
                 case FusionViewModel.ValueChangeType.VScale:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         Scale = vm.VisibleZoomFactor;
                     }
-                    else if(challangeID==1)
+                    else if(joinFusionMode==1)
                     {
                         Scale = vm.VisibleZoomFactor;
                     }
                     break;
                 case FusionViewModel.ValueChangeType.Translate:
-                    if (challangeID==2)
+                    if (joinFusionMode==2)
                     {
                         TranX = vm.XOffset;
                         TranY = vm.YOffset;
                     }
-                    else if(challangeID==1)
+                    else if(joinFusionMode==1)
                     {
                         TranX = vm.XOffset;
                         TranY = vm.YOffset;
                     }
                     break;
                 case FusionViewModel.ValueChangeType.Level:
-                    if(challangeID==1)
+                    if(joinFusionMode==1)
                         Level = vm.Level / 100.0;
                     break;
                 case FusionViewModel.ValueChangeType.None:
@@ -4904,7 +4903,7 @@ namespace IrAnalysisTools
                 try
                 {
                     // 可见光
-                    WriteableBitmap platevis = new WriteableBitmap((Int32)_imgWidth, (Int32)_imgHeight, 96, 96, PixelFormats.Bgr24, null);
+                    WriteableBitmap platevis = new WriteableBitmap(_imgWidth, _imgHeight, 96, 96, PixelFormats.Bgr24, null);
                     platevis.Lock();
                     platevis.WritePixels(new Int32Rect(0, 0, platevis.PixelWidth, platevis.PixelHeight), visBuf, platevis.PixelWidth * 3, 0);
                     platevis.Unlock();
