@@ -116,19 +116,19 @@ namespace IrAnalysisTools.Views
                         ScrollInfo info;
                         lock (locker)
                             info = infos.Dequeue();
-                        double temp = (info.position / (info.exHeight));
-                        int temp1 = (int)(info.mwm.FolderListFiles.Count * temp);
-                        int fetch = temp1 + 100;
-                        if (temp1 < 100)
+                        double scrollRatio = (info.position / (info.exHeight));
+                        int start = (int)(info.mwm.FolderListFiles.Count * scrollRatio);
+                        int fetch = start + 100;
+                        if (start < 100)
                         {
-                            temp1 = 0;
+                            start = 0;
                         }
                         else
                         {
-                            temp1 -= 20;
-                            fetch = temp1 + 100;
+                            start -= 20;
+                            fetch = start + 100;
                         }
-                        for (int i = temp1; i < fetch; i++)
+                        for (int i = start; i < fetch; i++)
                         {
                             if (i < info.mwm.FolderListFiles.Count)
                             {
