@@ -218,7 +218,7 @@ namespace IrAnalysisTools.Views
             mAdornerLayer.Add(dda);
 
             DataObject data = new DataObject((bdr.DataContext as ListItemViewModel).ItemPath);
-            DragDrop.DoDragDrop((DependencyObject)this.imgLst, data, DragDropEffects.Copy);
+            DragDrop.DoDragDrop(this.imgLst, data, DragDropEffects.Copy);
             mAdornerLayer.Remove(dda);
             mAdornerLayer = null;
         }
