@@ -36,8 +36,3 @@ namespace IrAnalysisTools
         }
     }
 }
-
-namespace IrAnalysisTools.Util
-{
-    public class VisualHelper : Utility { }
-}

@@ -209,7 +209,7 @@ namespace IrAnalysisTools.Views
             {
                 return;
             }
-            Border bdr = Util.VisualHelper.FindVisualParent<Border>(result.VisualHit);
+            Border bdr = Utility.FindVisualParent<Border>(result.VisualHit);
             if (bdr == null || !(bdr.DataContext is ListItemViewModel)) { return; }
 
             var dda = new DragDropAdorner(bdr);
