@@ -15,7 +15,7 @@ namespace IrAnalysisTools.Views
     public partial class PreviewView2 : UserControl
     {
         private AnalysisWindow cacheWindow;
-        private ListItemViewModel tempLVM;
+        private ListItemViewModel selectedFile;
         private int mouseClickCount;
         private DateTime Up1MS;
         private DateTime Up2MS;
@@ -65,9 +65,9 @@ namespace IrAnalysisTools.Views
 
         private void OnFileSelect(ListItemViewModel obj)
         {
-            if (tempLVM == null || tempLVM != obj)
+            if (selectedFile == null || selectedFile != obj)
             {
-                tempLVM = obj;
+                selectedFile = obj;
                 SetSelect(obj.ItemPath, obj.ThumbNail);
             }
         }
@@ -129,7 +129,7 @@ namespace IrAnalysisTools.Views
                         }
                     }
                 }
-                var new1 = new AnalysisViewModel();
+                var analysisVM = new AnalysisViewModel();
                 if (!File.Exists(path))
                 {
                     SetRgtLblContent("FileNotExist", "");
@@ -137,14 +137,14 @@ namespace IrAnalysisTools.Views
                     CanLoad = false;
                     return;
                 }
-                CanLoad = new1.PreloadLcr(path);
+                CanLoad = analysisVM.PreloadLcr(path);
                 if (CanLoad)
                 {
-                    new1.GetRawIntPtr();
-                    new1.MagnificalInfraredSource = new1.GetRawImage(1.0f);
-                    new1.OriginalVisibleSource = new1.GetVisibleImage();
+                    analysisVM.GetRawIntPtr();
+                    analysisVM.MagnificalInfraredSource = analysisVM.GetRawImage(1.0f);
+                    analysisVM.OriginalVisibleSource = analysisVM.GetVisibleImage();
 
-                    preInfo.DataContext = new1;
+                    preInfo.DataContext = analysisVM;
                     tipGrid.Visibility = Visibility.Collapsed;
                 }
                 else
@@ -158,8 +158,8 @@ namespace IrAnalysisTools.Views
                     preInfo2.Visibility = Visibility.Collapsed;
                     preInfo2.DataContext = null;
 
-                    FilePreviewViewModel fpvm1 = new FilePreviewViewModel();
-                    fpvm1.ThumbnailSource = nail;
+                    FilePreviewViewModel fpvm = new FilePreviewViewModel();
+                    fpvm.ThumbnailSource = nail;
                     System.IO.FileInfo fInfo = new FileInfo(path);
                     double fileLength = fInfo.Length / 1024.0;
                     String fileResult = "KB";
@@ -168,11 +168,11 @@ namespace IrAnalysisTools.Views
                         fileLength = (fileLength / 1024.0);
                         fileResult = "MB";
                     }
-                    fpvm1.FileSize = fileLength.ToString("0.00") + " " + fileResult;
-                    fpvm1.CreationTime = fInfo.CreationTime;
-                    fpvm1.LastWriteTime = fInfo.LastWriteTime;
-                    fpvm1.FileName = fInfo.Name;
-                    preInfo1.DataContext = fpvm1;
+                    fpvm.FileSize = fileLength.ToString("0.00") + " " + fileResult;
+                    fpvm.CreationTime = fInfo.CreationTime;
+                    fpvm.LastWriteTime = fInfo.LastWriteTime;
+                    fpvm.FileName = fInfo.Name;
+                    preInfo1.DataContext = fpvm;
                 }
             }
         }
