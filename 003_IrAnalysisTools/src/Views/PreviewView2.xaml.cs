@@ -198,11 +198,10 @@ namespace IrAnalysisTools.Views
 
                     if ((path.ToLower().EndsWith(".lrp") || preInfo.DataContext != null) && CanLoad == true)
                     {
-                        String path1 = path;
-                        if (path1.ToLower().EndsWith(".lrp"))
+                        if (path.ToLower().EndsWith(".lrp"))
                         {
                             ReportViewModel rvm = new ReportViewModel();
-                            rvm.ReportFilePath = path1;
+                            rvm.ReportFilePath = path;
                             ReportWindow rw = new ReportWindow();
                             rw.Show(rvm, "");
                         }
@@ -212,7 +211,7 @@ namespace IrAnalysisTools.Views
                             {
                                 var nAW = new AnalysisWindow();
                                 cacheWindow = nAW;
-                                nAW.SetContextFromFile(path1, PreviewView_OnSaved);
+                                nAW.SetContextFromFile(path, PreviewView_OnSaved);
                                 nAW.Show();
                                 Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
                                 XmlHelper.AppConfig().AttachPath(1, -1, path);
