@@ -130,7 +130,6 @@ namespace IrAnalysisTools
 
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            MainViewModel dataContext = (MainViewModel) base.DataContext;
             this.RootLayout = this.rootLayout;
             string str = ConfigurationManager.AppSettings["lang"];
             App.UpdateCulture(str);
