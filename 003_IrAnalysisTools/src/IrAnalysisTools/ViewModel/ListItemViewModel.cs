@@ -153,8 +153,8 @@ namespace IrAnalysisTools.ViewModel
                {
                    ReportViewModel rpvm = new ReportViewModel();
                    rpvm.ReportFilePath = Path.ChangeExtension(ItemPath, ".lrp");
-                   ReportWindow reportView = new ReportWindow();
-                   reportView.Show(rpvm,ItemPath);
+                   ReportWindow reportWindow = new ReportWindow();
+                   reportWindow.Show(rpvm,ItemPath);
                }));
             }
         }
