@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 
 namespace IrAnalysisTools
@@ -9,9 +8,6 @@ namespace IrAnalysisTools
         [STAThread]
         static void Main(string[] args)
         {
-            var processes = System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-            var processcount = processes[0].MainWindowTitle;
-            var processcount2 = processes.Count();
             if (args.Length > 0)
             {
                 App app = new App();
