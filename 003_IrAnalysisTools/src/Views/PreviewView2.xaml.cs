@@ -91,10 +91,10 @@ namespace IrAnalysisTools.Views
                 CanLoad = true;
                 tipGrid.Visibility = Visibility.Collapsed;
                 preInfo.Visibility = Visibility.Collapsed;
-                preInfo1.Visibility = Visibility.Collapsed;
-                preInfo1.DataContext = null;
-                preInfo2.Visibility = Visibility.Visible;
-                preInfo2.DataContext = null;
+                preImageInfo.Visibility = Visibility.Collapsed;
+                preImageInfo.DataContext = null;
+                preReportInfo.Visibility = Visibility.Visible;
+                preReportInfo.DataContext = null;
                 FilePreviewViewModel fpvm = new FilePreviewViewModel();
                 fpvm.ThumbnailSource = nail;
                 System.IO.FileInfo fInfo = new FileInfo(path);
@@ -109,14 +109,14 @@ namespace IrAnalysisTools.Views
                 fpvm.CreationTime = fInfo.CreationTime;
                 fpvm.LastWriteTime = fInfo.LastWriteTime;
                 fpvm.FileName = fInfo.Name;
-                preInfo2.DataContext = fpvm;
+                preReportInfo.DataContext = fpvm;
             }
             else
             {
 
                 preInfo.Visibility = Visibility.Visible;
-                preInfo1.Visibility = Visibility.Collapsed;
-                preInfo2.Visibility = Visibility.Collapsed;
+                preImageInfo.Visibility = Visibility.Collapsed;
+                preReportInfo.Visibility = Visibility.Collapsed;
                 var outLast = preInfo.DataContext as AnalysisViewModel;
                 if (outLast != null)
                 {
@@ -153,10 +153,10 @@ namespace IrAnalysisTools.Views
 
                     tipGrid.Visibility = Visibility.Collapsed;
                     preInfo.Visibility = Visibility.Collapsed;
-                    preInfo1.Visibility = Visibility.Visible;
-                    preInfo1.DataContext = null;
-                    preInfo2.Visibility = Visibility.Collapsed;
-                    preInfo2.DataContext = null;
+                    preImageInfo.Visibility = Visibility.Visible;
+                    preImageInfo.DataContext = null;
+                    preReportInfo.Visibility = Visibility.Collapsed;
+                    preReportInfo.DataContext = null;
 
                     FilePreviewViewModel fpvm = new FilePreviewViewModel();
                     fpvm.ThumbnailSource = nail;
@@ -172,7 +172,7 @@ namespace IrAnalysisTools.Views
                     fpvm.CreationTime = fInfo.CreationTime;
                     fpvm.LastWriteTime = fInfo.LastWriteTime;
                     fpvm.FileName = fInfo.Name;
-                    preInfo1.DataContext = fpvm;
+                    preImageInfo.DataContext = fpvm;
                 }
             }
         }
