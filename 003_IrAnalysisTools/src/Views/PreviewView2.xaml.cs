@@ -15,7 +15,7 @@ namespace IrAnalysisTools.Views
     public partial class PreviewView2 : UserControl
     {
         private AnalysisWindow cacheWindow;
-        private ListItemViewModel tempLVM;
+        private ListItemViewModel selectedFile;
         private int mouseClickCount;
         private DateTime Up1MS;
         private DateTime Up2MS;
@@ -65,9 +65,9 @@ namespace IrAnalysisTools.Views
 
         private void OnFileSelect(ListItemViewModel obj)
         {
-            if (tempLVM == null || tempLVM != obj)
+            if (selectedFile == null || selectedFile != obj)
             {
-                tempLVM = obj;
+                selectedFile = obj;
                 SetSelect(obj.ItemPath, obj.ThumbNail);
             }
         }
@@ -91,10 +91,10 @@ namespace IrAnalysisTools.Views
                 CanLoad = true;
                 tipGrid.Visibility = Visibility.Collapsed;
                 preInfo.Visibility = Visibility.Collapsed;
-                preInfo1.Visibility = Visibility.Collapsed;
-                preInfo1.DataContext = null;
-                preInfo2.Visibility = Visibility.Visible;
-                preInfo2.DataContext = null;
+                preImageInfo.Visibility = Visibility.Collapsed;
+                preImageInfo.DataContext = null;
+                preReportInfo.Visibility = Visibility.Visible;
+                preReportInfo.DataContext = null;
                 FilePreviewViewModel fpvm = new FilePreviewViewModel();
                 fpvm.ThumbnailSource = nail;
                 System.IO.FileInfo fInfo = new FileInfo(path);
@@ -109,14 +109,14 @@ namespace IrAnalysisTools.Views
                 fpvm.CreationTime = fInfo.CreationTime;
                 fpvm.LastWriteTime = fInfo.LastWriteTime;
                 fpvm.FileName = fInfo.Name;
-                preInfo2.DataContext = fpvm;
+                preReportInfo.DataContext = fpvm;
             }
             else
             {
 
                 preInfo.Visibility = Visibility.Visible;
-                preInfo1.Visibility = Visibility.Collapsed;
-                preInfo2.Visibility = Visibility.Collapsed;
+                preImageInfo.Visibility = Visibility.Collapsed;
+                preReportInfo.Visibility = Visibility.Collapsed;
                 var outLast = preInfo.DataContext as AnalysisViewModel;
                 if (outLast != null)
                 {
@@ -129,7 +129,7 @@ namespace IrAnalysisTools.Views
                         }
                     }
                 }
-                var new1 = new AnalysisViewModel();
+                var analysisVM = new AnalysisViewModel();
                 if (!File.Exists(path))
                 {
                     SetRgtLblContent("FileNotExist", "");
@@ -137,14 +137,14 @@ namespace IrAnalysisTools.Views
                     CanLoad = false;
                     return;
                 }
-                CanLoad = new1.PreloadLcr(path);
+                CanLoad = analysisVM.PreloadLcr(path);
                 if (CanLoad)
                 {
-                    new1.GetRawImageInfo();
-                    new1.MagnificalInfraredSource = new1.GetRawImage(1.0f);
-                    new1.OriginalVisibleSource = new1.GetVisibleImage();
+                    analysisVM.GetRawImageInfo();
+                    analysisVM.MagnificalInfraredSource = analysisVM.GetRawImage(1.0f);
+                    analysisVM.OriginalVisibleSource = analysisVM.GetVisibleImage();
 
-                    preInfo.DataContext = new1;
+                    preInfo.DataContext = analysisVM;
                     tipGrid.Visibility = Visibility.Collapsed;
                 }
                 else
@@ -153,13 +153,13 @@ namespace IrAnalysisTools.Views
 
                     tipGrid.Visibility = Visibility.Collapsed;
                     preInfo.Visibility = Visibility.Collapsed;
-                    preInfo1.Visibility = Visibility.Visible;
-                    preInfo1.DataContext = null;
-                    preInfo2.Visibility = Visibility.Collapsed;
-                    preInfo2.DataContext = null;
+                    preImageInfo.Visibility = Visibility.Visible;
+                    preImageInfo.DataContext = null;
+                    preReportInfo.Visibility = Visibility.Collapsed;
+                    preReportInfo.DataContext = null;
 
-                    FilePreviewViewModel fpvm1 = new FilePreviewViewModel();
-                    fpvm1.ThumbnailSource = nail;
+                    FilePreviewViewModel fpvm = new FilePreviewViewModel();
+                    fpvm.ThumbnailSource = nail;
                     System.IO.FileInfo fInfo = new FileInfo(path);
                     double fileLength = fInfo.Length / 1024.0;
                     String fileResult = "KB";
@@ -168,11 +168,11 @@ namespace IrAnalysisTools.Views
                         fileLength = (fileLength / 1024.0);
                         fileResult = "MB";
                     }
-                    fpvm1.FileSize = fileLength.ToString("0.00") + " " + fileResult;
-                    fpvm1.CreationTime = fInfo.CreationTime;
-                    fpvm1.LastWriteTime = fInfo.LastWriteTime;
-                    fpvm1.FileName = fInfo.Name;
-                    preInfo1.DataContext = fpvm1;
+                    fpvm.FileSize = fileLength.ToString("0.00") + " " + fileResult;
+                    fpvm.CreationTime = fInfo.CreationTime;
+                    fpvm.LastWriteTime = fInfo.LastWriteTime;
+                    fpvm.FileName = fInfo.Name;
+                    preImageInfo.DataContext = fpvm;
                 }
             }
         }
@@ -198,11 +198,10 @@ namespace IrAnalysisTools.Views
 
                     if ((path.ToLower().EndsWith(".lrp") || preInfo.DataContext != null) && CanLoad == true)
                     {
-                        String path1 = path;
-                        if (path1.ToLower().EndsWith(".lrp"))
+                        if (path.ToLower().EndsWith(".lrp"))
                         {
                             ReportViewModel rvm = new ReportViewModel();
-                            rvm.ReportFilePath = path1;
+                            rvm.ReportFilePath = path;
                             ReportWindow rw = new ReportWindow();
                             rw.Show(rvm, "");
                         }
@@ -212,7 +211,7 @@ namespace IrAnalysisTools.Views
                             {
                                 var nAW = new AnalysisWindow();
                                 cacheWindow = nAW;
-                                nAW.SetContextFromFile(path1, PreviewView_OnSaved);
+                                nAW.SetContextFromFile(path, PreviewView_OnSaved);
                                 nAW.Show();
                                 Messenger.Default.Send<bool>(false, MessengerTokens.OnMainWindowShow);
                                 XmlHelper.AppConfig().AttachPath(1, -1, path);
